@@ -26,6 +26,7 @@ public class Root : MonoBehaviour {
 
 		RootSystem.OpenLoadFileDialog = openLoadFileDialog;
 		RootSystem.OpenSaveFileDialog = openSaveFileDialog;
+		ParticleSystem.Initialize();
 
 		var obj = new GameObject();
 		obj.AddComponent<Player>();

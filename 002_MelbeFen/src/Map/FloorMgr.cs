@@ -41,7 +41,7 @@ namespace MelbeFen.Map
 		{
 			// Destroy takes effect at frame end, but the entry is removed from the list right
 			// away.
-			Object.Destroy(floor.gameObject);
+			UnityEngine.Object.Destroy(floor.gameObject);
 			mFloorList.Remove(floor);
 		}
 
@@ -49,7 +49,7 @@ namespace MelbeFen.Map
 		{
 			foreach (Floor floor in mFloorList)
 			{
-				Object.Destroy(floor.gameObject);
+				UnityEngine.Object.Destroy(floor.gameObject);
 			}
 
 			mFloorList.Clear();
