@@ -1,4 +1,5 @@
 using UnityEngine;
+using MelbeFen.Primitive;
 
 namespace MelbeFen
 {
@@ -57,7 +58,7 @@ namespace MelbeFen
                 {
                     case ShapeId.cCircle:
                         // Attacks always draw in translucent blue, whatever Color holds.
-                        DebugDraw.AddSphere(Position, Size.x, new Color(0.0f, 0.0f, 1.0f, 0.25f));
+                        PrimitiveDrawer.AddSphere(Position, Size.x, new Color(0.0f, 0.0f, 1.0f, 0.25f));
                         break;
                 }
             }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using MelbeFen.Primitive;
 
 namespace MelbeFen
 {
@@ -109,7 +110,7 @@ namespace MelbeFen
                 switch (Shape)
                 {
                     case ShapeId.cCircle:
-                        DebugDraw.AddSphere(Position, Size.x, Color);
+                        PrimitiveDrawer.AddSphere(Position, Size.x, Color);
                         break;
                 }
             }
