@@ -173,6 +173,7 @@ public partial class Player : ActorBase {
 									this.changeOtherMotion("DownBack");
 								}
 							}
+							break;
 						}
 						if (this.isEndMotion() && !this.isChangingMotion()) {
 							// Holds the fly motion near its last keys instead of ending it, e.g.
@@ -211,7 +212,7 @@ public partial class Player : ActorBase {
 			}
 
 			//空中
-		} else if (this.MainCharaPoint.State == (CharaPoint.StateKind.AIR)) {
+		} else if (this.MainCharaPoint.State == (CharaPoint.StateKind.Jump)) {
 
 			switch (this.getMotionName()) {
 				case "DownBack":
@@ -354,6 +355,7 @@ public partial class Player : ActorBase {
 					}
 					break;
 
+				case "JumpUp2":
 				case "WakeUpFront":
 				case "WakeUpBack":
 					this.MainCharaPoint.MoveHorizon = 0;
