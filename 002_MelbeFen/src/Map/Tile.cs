@@ -339,7 +339,7 @@ namespace MelbeFen.Map {
           wind_info.OffsetAnimSpeed = (float)data.readSigned2byte() / cLowPrecision;
         }
         wind_info.RotateRate = (float)data.readSigned2byte() / cLowPrecision;
-        if(0.0f < wind_info.OffsetRate) {
+        if(0.0f < wind_info.RotateRate) {
           wind_info.RotateRestore = (float)data.readSigned2byte() / cLowPrecision;
           wind_info.RotateFriction = (float)data.readSigned2byte() / cLowPrecision;
           wind_info.RotateRandom = (float)data.readSigned2byte() / cLowPrecision;
@@ -400,7 +400,7 @@ namespace MelbeFen.Map {
           data.writeSigned2byte((int)(wind_info.OffsetAnimSpeed * cLowPrecision));
         }
         data.writeSigned2byte((int)(wind_info.RotateRate * cLowPrecision));
-        if(0.0f < wind_info.OffsetRate) {
+        if(0.0f < wind_info.RotateRate) {
           data.writeSigned2byte((int)(wind_info.RotateRestore * cLowPrecision));
           data.writeSigned2byte((int)(wind_info.RotateFriction * cLowPrecision));
           data.writeSigned2byte((int)(wind_info.RotateRandom * cLowPrecision));
