@@ -31,6 +31,7 @@ static class GraphicImages
 	}
 }
 
+[Collection("Engine")]
 public class GraphicTests
 {
 	[Fact]
