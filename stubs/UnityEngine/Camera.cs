@@ -6,18 +6,8 @@ namespace UnityEngine
 	{
 		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 240;
-		public Color backgroundColor { get; set; }
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
-
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in FindObjectsOfType<Camera>()) if (c.enabled) return c;
-				return null;
-			}
-		}
 
 		float scale_() { return pixelHeight / (2 * orthographicSize); }
 

@@ -21,7 +21,6 @@ namespace UnityEngine
 			startNew_();
 			each_("FixedUpdate");
 			Physics2D.step();
-			startNew_();
 			each_("Update");
 			each_("LateUpdate");
 			GUI.beginFrame();
@@ -29,7 +28,6 @@ namespace UnityEngine
 			flushDestroy_();
 			Input.endFrame();
 			Time.frameCount++;
-			Time.time += Time.deltaTime;
 		}
 
 		public static void Reset()
@@ -43,9 +41,7 @@ namespace UnityEngine
 			sBehaviours.Clear();
 			sDestroyQueue.Clear();
 			Time.frameCount = 0;
-			Time.time = 0;
 			RenderTexture.active = null;
-			GL.reset();
 			Input.reset();
 			GUI.reset();
 			Random.InitState(0);
@@ -58,12 +54,7 @@ namespace UnityEngine
 
 		internal static void destroyLater(Object obj)
 		{
-			if (!ReferenceEquals(obj, null) && !sDestroyQueue.Contains(obj)) sDestroyQueue.Add(obj);
-		}
-
-		static bool isLive_(MonoBehaviour mb)
-		{
-			return !mb.mDestroyed && mb.enabled && mb.gameObject.activeSelf;
+			if (!ReferenceEquals(obj, null)) sDestroyQueue.Add(obj);
 		}
 
 		static void startNew_()
@@ -71,7 +62,7 @@ namespace UnityEngine
 			for (int i = 0; i < sBehaviours.Count; i++)
 			{
 				MonoBehaviour mb = sBehaviours[i];
-				if (!mb.mStarted && isLive_(mb))
+				if (!mb.mStarted && mb.gameObject.activeSelf)
 				{
 					mb.mStarted = true;
 					send(mb, "Start");
@@ -84,46 +75,27 @@ namespace UnityEngine
 			MonoBehaviour[] list = sBehaviours.ToArray();
 			foreach (MonoBehaviour mb in list)
 			{
-				if (mb.mStarted && isLive_(mb)) send(mb, message);
+				if (mb.mStarted && mb.gameObject.activeSelf) send(mb, message);
 			}
 		}
 
+		// The code destroys only GameObjects.
 		static void flushDestroy_()
 		{
-			while (sDestroyQueue.Count > 0)
+			foreach (GameObject go in sDestroyQueue)
 			{
-				Object[] list = sDestroyQueue.ToArray();
-				sDestroyQueue.Clear();
-				foreach (Object obj in list)
+				if (go.mDestroyed) continue;
+				foreach (Component c in go.mComponents)
 				{
-					if (obj.mDestroyed) continue;
-					GameObject go = obj as GameObject;
-					if (go != null)
-					{
-						foreach (Component c in go.mComponents.ToArray()) destroyComponent_(c);
-						go.mDestroyed = true;
-						sObjects.Remove(go);
-					}
-					else if (obj is Component)
-					{
-						destroyComponent_((Component)obj);
-					}
-					else obj.mDestroyed = true;
+					MonoBehaviour mb = c as MonoBehaviour;
+					if (mb != null) sBehaviours.Remove(mb);
+					c.mDestroyed = true;
 				}
+				go.mComponents.Clear();
+				go.mDestroyed = true;
+				sObjects.Remove(go);
 			}
-		}
-
-		static void destroyComponent_(Component c)
-		{
-			if (c.mDestroyed) return;
-			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb != null)
-			{
-				send(mb, "OnDestroy");
-				sBehaviours.Remove(mb);
-			}
-			c.mDestroyed = true;
-			c.gameObject.mComponents.Remove(c);
+			sDestroyQueue.Clear();
 		}
 
 		// Calls the Unity message of that name declared on the class or a base, at any access level.

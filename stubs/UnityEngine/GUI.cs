@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public class GUILayoutOption
 	{
-		internal bool mIsWidth;
 		internal float mValue;
 	}
 
@@ -19,7 +18,6 @@ namespace UnityEngine
 		static bool sPressUsed;
 		static string sFocus;
 		static int sDragId = -1;
-		static bool sInWindow;
 		static int sWindowId;
 		static Rect sWindowRect;
 		static Vector2 sMouse, sPrevMouse;
@@ -32,7 +30,6 @@ namespace UnityEngine
 			Engine.GuiTextures.Clear();
 			sPrevMouse = sMouse;
 			sMouse = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
-			GUILayout.begin(Vector2.zero, Screen.width);
 		}
 
 		internal static void reset()
@@ -41,7 +38,6 @@ namespace UnityEngine
 			sDragId = -1;
 			Engine.GuiTexts.Clear();
 			Engine.GuiTextures.Clear();
-			sInWindow = false;
 			sMouse = sPrevMouse = Vector2.zero;
 		}
 
@@ -59,47 +55,30 @@ namespace UnityEngine
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text)
 		{
 			Engine.GuiTexts.Add(text);
-			Vector2 saved = sOrigin;
-			bool savedIn = sInWindow;
-			int savedId = sWindowId;
-			Rect savedRect = sWindowRect;
-			sInWindow = true;
 			sWindowId = id;
 			sWindowRect = clientRect;
-			sOrigin = saved + clientRect.position;
+			sOrigin = clientRect.position;
 			GUILayout.begin(new Vector2(8, 20), clientRect.width - 16);
 			func(id);
-			Rect result = sWindowRect;
-			sOrigin = saved;
-			sInWindow = savedIn;
-			sWindowId = savedId;
-			sWindowRect = savedRect;
-			GUILayout.begin(Vector2.zero, Screen.width);
-			return result;
+			return sWindowRect;
 		}
 
+		// The code calls it inside window functions only. A press in the window starts dragging the window;
+		// it follows the mouse while held.
 		public static void DragWindow()
 		{
-			DragWindow(new Rect(0, 0, 10000, 10000));
-		}
-
-		// A press in the (window-relative) rect starts dragging the window; it follows the mouse while held.
-		public static void DragWindow(Rect position)
-		{
-			if (!sInWindow) return;
 			if (sDragId == sWindowId)
 			{
 				if (Input.GetMouseButton(0)) sWindowRect.position += sMouse - sPrevMouse;
 				else sDragId = -1;
 			}
-			else if (new Rect(Vector2.zero, sWindowRect.size).Contains(mouse) && press(position))
+			else if (press(new Rect(Vector2.zero, sWindowRect.size)))
 			{
 				sDragId = sWindowId;
 			}
 		}
 
 		public static void Label(Rect position, string text) { Engine.GuiTexts.Add(text); }
-		public static void Label(Rect position, Texture image) { Engine.GuiTextures.Add(image); }
 		public static void Box(Rect position, string text) { Engine.GuiTexts.Add(text); }
 		public static void Box(Rect position, Texture image) { Engine.GuiTextures.Add(image); }
 
@@ -113,13 +92,8 @@ namespace UnityEngine
 			return press(position) ? !value : value;
 		}
 
-		public static string TextField(Rect position, string text)
-		{
-			return TextField(position, text, -1);
-		}
-
 		// Takes keyboard focus on a press in its rect (a press elsewhere drops it), then takes the typed
-		// text: '\b' deletes the last character, line breaks are ignored, maxLength (if >= 0) is kept.
+		// text: '\b' deletes the last character, maxLength is kept.
 		public static string TextField(Rect position, string text, int maxLength)
 		{
 			Rect abs = new Rect(position.position + sOrigin, position.size);
@@ -134,15 +108,14 @@ namespace UnityEngine
 			foreach (char c in Input.inputString)
 			{
 				if (c == '\b') { if (s.Length > 0) s = s.Substring(0, s.Length - 1); }
-				else if (c == '\n' || c == '\r') { }
-				else if (maxLength < 0 || s.Length < maxLength) s += c;
+				else if (s.Length < maxLength) s += c;
 			}
 			return s;
 		}
 	}
 
-	// Automatic layout: controls are stacked in rows of 20 pixels from the current layout position
-	// (8, 20 inside a window; 0, 0 outside).
+	// Automatic layout: controls are stacked in rows of 20 pixels from (8, 20) of the window (the code
+	// lays out only inside windows).
 	public static class GUILayout
 	{
 		const float cRow = 20;
@@ -154,22 +127,19 @@ namespace UnityEngine
 		{
 			sCursor = start;
 			sWidth = width;
-			sScroll.Clear();
 		}
 
-		public static GUILayoutOption Width(float width) { return new GUILayoutOption { mIsWidth = true, mValue = width }; }
-		public static GUILayoutOption Height(float height) { return new GUILayoutOption { mIsWidth = false, mValue = height }; }
+		public static GUILayoutOption Width(float width) { return new GUILayoutOption { mValue = width }; }
 
 		static float width_(GUILayoutOption[] options)
 		{
-			foreach (GUILayoutOption o in options) if (o.mIsWidth) return o.mValue;
-			return sWidth;
+			return options.Length > 0 ? options[0].mValue : sWidth;
 		}
 
 		// The scroll view is as tall as its content; scrollPosition shifts the content up.
 		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options)
 		{
-			sScroll.Push(new float[] { sCursor.y, sWidth, scrollPosition.y });
+			sScroll.Push(new float[] { sWidth, scrollPosition.y });
 			sWidth = width_(options);
 			sCursor.y -= scrollPosition.y;
 			return scrollPosition;
@@ -177,10 +147,9 @@ namespace UnityEngine
 
 		public static void EndScrollView()
 		{
-			if (sScroll.Count == 0) return;
 			float[] s = sScroll.Pop();
-			sCursor.y += s[2];
-			sWidth = s[1];
+			sWidth = s[0];
+			sCursor.y += s[1];
 		}
 
 		public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options)
@@ -193,19 +162,6 @@ namespace UnityEngine
 			}
 			sCursor.y += rows * cRow;
 			return selected;
-		}
-
-		public static void Label(string text, params GUILayoutOption[] options)
-		{
-			Engine.GuiTexts.Add(text);
-			sCursor.y += cRow;
-		}
-
-		public static bool Button(string text, params GUILayoutOption[] options)
-		{
-			bool pressed = GUI.press(new Rect(sCursor, new Vector2(width_(options), cRow)));
-			sCursor.y += cRow;
-			return pressed;
 		}
 	}
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+	public enum PrimitiveType { Sphere = 0, Cube = 3 }
 
 	public sealed class GameObject : Object
 	{
@@ -21,11 +21,8 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get; private set; }
-		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
-		public string tag { get; set; }
 		public bool activeSelf { get { return mActive; } }
-		public bool activeInHierarchy { get { return mActive; } }
 
 		public void SetActive(bool value)
 		{
@@ -35,8 +32,7 @@ namespace UnityEngine
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
 			GameObject go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-			go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+			go.AddComponent<MeshRenderer>();
 			return go;
 		}
 
@@ -68,17 +64,6 @@ namespace UnityEngine
 				if (t != null) return t;
 			}
 			return null;
-		}
-
-		public T[] GetComponents<T>() where T : class
-		{
-			List<T> list = new List<T>();
-			foreach (Component c in mComponents)
-			{
-				T t = c as T;
-				if (t != null) list.Add(t);
-			}
-			return list.ToArray();
 		}
 	}
 }

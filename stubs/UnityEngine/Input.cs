@@ -14,10 +14,8 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return sHeld.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return sHeld.Contains(key) && !sPrev.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !sHeld.Contains(key) && sPrev.Contains(key); }
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
 		internal static void set(IEnumerable<KeyCode> held, bool mouse0, bool mouse1, Vector2 mousePos, string typed)
 		{
@@ -25,7 +23,7 @@ namespace UnityEngine
 			if (mouse0) sHeld.Add(KeyCode.Mouse0);
 			if (mouse1) sHeld.Add(KeyCode.Mouse1);
 			sMouse = new Vector3(mousePos.x, mousePos.y, 0);
-			inputString = typed ?? "";
+			inputString = typed;
 		}
 
 		// The frame is over: what was held becomes "last frame"; typed text is used up.

@@ -7,9 +7,7 @@ namespace UnityEngine
 	{
 		public static Shader Find(string name)
 		{
-			Shader s = new Shader();
-			s.name = name;
-			return s;
+			return new Shader();
 		}
 	}
 
@@ -19,51 +17,34 @@ namespace UnityEngine
 
 		public Material(Shader shader)
 		{
-			this.shader = shader;
 		}
 
 		public Material(Material source)
 		{
-			shader = source.shader;
 			mainTexture = source.mainTexture;
-			name = source.name;
 			mColors = new Dictionary<string, Color>(source.mColors);
 		}
 
-		public Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
 		public void SetColor(string name, Color value) { mColors[name] = value; }
 
-		public Color GetColor(string name)
-		{
-			Color c;
-			return mColors.TryGetValue(name, out c) ? c : Color.white;
-		}
+		// The code reads only colours it has set.
+		public Color GetColor(string name) { return mColors[name]; }
 	}
 
+	// Nothing reads a sprite's data.
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; }
-
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return Create(texture, rect, pivot, 100);
+			return new Sprite();
 		}
 
-		// pivot is normalised (0..1 of the rect); the sprite keeps it in pixels, as Unity does.
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
-			Sprite s = new Sprite();
-			s.texture = texture;
-			s.rect = rect;
-			s.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
-			s.pixelsPerUnit = pixelsPerUnit;
-			return s;
+			return new Sprite();
 		}
 	}
 }

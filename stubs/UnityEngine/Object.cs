@@ -3,14 +3,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideAndDontSave = 61 }
+	public enum HideFlags { HideAndDontSave = 61 }
 
 	public class Object
 	{
 		internal bool mDestroyed;
-		string mName = "";
 
-		public virtual string name { get { return mName; } set { mName = value; } }
+		public string name { get; set; } = "";
 		public HideFlags hideFlags { get; set; }
 
 		public static void Destroy(Object obj)
@@ -24,23 +23,14 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
+			// The code instantiates only GameObjects.
 			GameObject go = original as GameObject;
-			if (go != null)
-			{
-				GameObject copy = new GameObject(go.name);
-				copy.layer = go.layer;
-				copy.transform.position = go.transform.position;
-				copy.transform.rotation = go.transform.rotation;
-				copy.transform.localScale = go.transform.localScale;
-				return copy as T;
-			}
-			return (T)original.MemberwiseClone();
-		}
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			T[] all = FindObjectsOfType<T>();
-			return all.Length > 0 ? all[0] : null;
+			GameObject copy = new GameObject(go.name);
+			copy.layer = go.layer;
+			copy.transform.position = go.transform.position;
+			copy.transform.rotation = go.transform.rotation;
+			copy.transform.localScale = go.transform.localScale;
+			return copy as T;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object
@@ -54,13 +44,13 @@ namespace UnityEngine
 			List<T> list = new List<T>();
 			foreach (GameObject go in Engine.sObjects)
 			{
-				if (go.mDestroyed || !(includeInactive || go.activeSelf)) continue;
+				if (!(includeInactive || go.activeSelf)) continue;
 				T t = go as T;
 				if (t != null) list.Add(t);
 				foreach (Component c in go.mComponents)
 				{
 					T tc = c as T;
-					if (tc != null && !c.mDestroyed) list.Add(tc);
+					if (tc != null) list.Add(tc);
 				}
 			}
 			return list.ToArray();
@@ -96,11 +86,6 @@ namespace UnityEngine
 		public override int GetHashCode()
 		{
 			return base.GetHashCode();
-		}
-
-		public override string ToString()
-		{
-			return name + " (" + GetType().FullName + ")";
 		}
 	}
 }

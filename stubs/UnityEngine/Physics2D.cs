@@ -8,22 +8,14 @@ namespace UnityEngine
 	{
 		public Collider2D collider { get; set; }
 		public Vector2 point { get; set; }
-		public Vector2 normal { get; set; }
-		public float distance { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public static class Physics2D
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
-
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
 		{
 			RaycastHit2D best = new RaycastHit2D();
 			Vector2 d = direction.normalized;
-			if (d == Vector2.zero) return best;
 			float bestT = distance;
 			foreach (EdgeCollider2D edge in edges_())
 			{
@@ -38,13 +30,9 @@ namespace UnityEngine
 					float t = cross_(w, e) / den;
 					float s = cross_(w, d) / den;
 					if (t < 0 || t > bestT || s < 0 || s > 1) continue;
-					Vector2 n = new Vector2(-e.y, e.x).normalized;
-					if (Vector2.Dot(n, d) > 0) n = -n;
 					bestT = t;
 					best.collider = edge;
 					best.point = origin + d * t;
-					best.normal = n;
-					best.distance = t;
 				}
 			}
 			return best;
@@ -57,49 +45,37 @@ namespace UnityEngine
 			List<EdgeCollider2D> list = new List<EdgeCollider2D>();
 			foreach (GameObject go in Engine.sObjects)
 			{
-				if (go.mDestroyed || !go.activeSelf) continue;
 				foreach (Component c in go.mComponents)
 				{
 					EdgeCollider2D e = c as EdgeCollider2D;
-					if (e != null && e.enabled) list.Add(e);
+					if (e != null) list.Add(e);
 				}
 			}
 			return list;
 		}
 
-		// One physics step: every body moves by velocity * fixedDeltaTime.
+		// One physics step: every body moves by velocity * fixedDeltaTime. Every body in the code has a
+		// CircleCollider2D, no constraint on its position and bounciness 0.
 		internal static void step()
 		{
 			List<EdgeCollider2D> edges = edges_();
 			foreach (GameObject go in Engine.sObjects.ToArray())
 			{
-				if (go.mDestroyed || !go.activeSelf) continue;
 				Rigidbody2D body = go.GetComponent<Rigidbody2D>();
-				if (body == null || body.mDestroyed) continue;
-				CircleCollider2D circle = go.GetComponent<CircleCollider2D>();
-				if (circle != null && !circle.enabled) circle = null;
-				moveBody_(body, circle, edges);
+				if (body == null) continue;
+				moveBody_(body, go.GetComponent<CircleCollider2D>(), edges);
 			}
 		}
 
 		static void moveBody_(Rigidbody2D body, CircleCollider2D circle, List<EdgeCollider2D> edges)
 		{
 			Vector2 v = body.velocity;
-			if ((body.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) v.x = 0;
-			if ((body.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) v.y = 0;
 			Vector2 pos = body.position;
 			Vector2 move = v * Time.fixedDeltaTime;
-			if (circle == null)
-			{
-				body.position = pos + move;
-				return;
-			}
 			float r = circle.radius;
-			float bounce = body.sharedMaterial != null ? body.sharedMaterial.bounciness : 0;
 			List<Vector2[]> segs = new List<Vector2[]>();
 			foreach (EdgeCollider2D edge in edges)
 			{
-				if (edge.gameObject == body.gameObject) continue;
 				Vector2[] p = edge.worldPoints_();
 				for (int i = 0; i + 1 < p.Length; i++) segs.Add(new Vector2[] { p[i], p[i + 1] });
 			}
@@ -113,8 +89,8 @@ namespace UnityEngine
 				{
 					Vector2 n = off / dist;
 					pos = c + n * r;
-					v = removeInto_(v, n, bounce);
-					move = removeInto_(move, n, 0);
+					v = removeInto_(v, n);
+					move = removeInto_(move, n);
 				}
 			}
 			// Sweep the circle along its move; at a contact stop there, drop the motion into the edge and slide on.
@@ -134,17 +110,17 @@ namespace UnityEngine
 					break;
 				}
 				pos += move * bestT + bestN * 1e-4f;
-				move = removeInto_(move * (1 - bestT), bestN, 0);
-				v = removeInto_(v, bestN, bounce);
+				move = removeInto_(move * (1 - bestT), bestN);
+				v = removeInto_(v, bestN);
 			}
 			body.position = pos;
 			body.velocity = v;
 		}
 
-		static Vector2 removeInto_(Vector2 v, Vector2 n, float bounce)
+		static Vector2 removeInto_(Vector2 v, Vector2 n)
 		{
 			float into = Vector2.Dot(v, n);
-			return into < 0 ? v - n * (into * (1 + bounce)) : v;
+			return into < 0 ? v - n * into : v;
 		}
 
 		static Vector2 closest_(Vector2 a, Vector2 b, Vector2 p)

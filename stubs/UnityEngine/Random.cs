@@ -6,8 +6,6 @@ namespace UnityEngine
 		static System.Random sRand = new System.Random(0);
 
 		public static void InitState(int seed) { sRand = new System.Random(seed); }
-		public static float value { get { return (float)sRand.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (max - min) * (float)sRand.NextDouble(); }
-		public static int Range(int min, int max) { return max <= min ? min : sRand.Next(min, max); }
 	}
 }

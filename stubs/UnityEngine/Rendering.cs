@@ -2,5 +2,5 @@
 // names in a using directive; it needs one type to exist.
 namespace UnityEngine.Rendering
 {
-	public enum BlendMode { Zero = 0, One = 1, SrcAlpha = 5, OneMinusSrcAlpha = 10 }
+	public enum BlendMode { }
 }

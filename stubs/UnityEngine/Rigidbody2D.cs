@@ -1,14 +1,13 @@
 // Stand-in for the Unity engine (the host program): 2D rigid body and colliders.
 namespace UnityEngine
 {
-	public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
+	public enum RigidbodyConstraints2D { FreezeRotation = 4 }
 
-	public enum CollisionDetectionMode2D { Discrete = 0, Continuous = 1 }
+	public enum CollisionDetectionMode2D { Continuous = 1 }
 
 	public class PhysicsMaterial2D : Object
 	{
 		public float bounciness { get; set; }
-		public float friction { get; set; } = 0.4f;
 	}
 
 	public class Rigidbody2D : Component
@@ -37,7 +36,7 @@ namespace UnityEngine
 
 	public class EdgeCollider2D : Collider2D
 	{
-		public Vector2[] points { get; set; } = new Vector2[] { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
+		public Vector2[] points { get; set; }
 
 		internal Vector2[] worldPoints_()
 		{

@@ -4,10 +4,9 @@ using StbImageSharp;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+	public enum TextureFormat { ARGB32 = 5 }
+	public enum RenderTextureFormat { ARGB32 = 0 }
 	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public class Texture : Object
 	{
@@ -17,7 +16,6 @@ namespace UnityEngine
 		public int width { get { return mWidth; } }
 		public int height { get { return mHeight; } }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
 		public Vector2 texelSize { get { return new Vector2(1f / mWidth, 1f / mHeight); } }
 
 		internal void resize_(int w, int h)
@@ -27,9 +25,9 @@ namespace UnityEngine
 			mPixels = new Color[w * h];
 		}
 
-		int wrap_(int i, int n)
+		// Coordinates out of range repeat (Unity's default wrap mode).
+		static int wrap_(int i, int n)
 		{
-			if (wrapMode == TextureWrapMode.Clamp) return i < 0 ? 0 : i >= n ? n - 1 : i;
 			i %= n;
 			return i < 0 ? i + n : i;
 		}
@@ -39,11 +37,10 @@ namespace UnityEngine
 			return mPixels[wrap_(y, mHeight) * mWidth + wrap_(x, mWidth)];
 		}
 
-		// Colour at normalised (u, v), v up, filtered by filterMode.
+		// Colour at normalised (u, v), v up, filtered bilinearly (the textures the code draws are not Point).
 		internal Color sample_(float u, float v)
 		{
 			float fx = u * mWidth - 0.5f, fy = v * mHeight - 0.5f;
-			if (filterMode == FilterMode.Point) return texel_(Mathf.RoundToInt(fx), Mathf.RoundToInt(fy));
 			int x0 = Mathf.FloorToInt(fx), y0 = Mathf.FloorToInt(fy);
 			float tx = fx - x0, ty = fy - y0;
 			Color a = Color.Lerp(texel_(x0, y0), texel_(x0 + 1, y0), tx);
@@ -78,15 +75,7 @@ namespace UnityEngine
 
 		public void SetPixel(int x, int y, Color color)
 		{
-			if (x < 0 || y < 0 || x >= mWidth || y >= mHeight) return;
 			mPixels[y * mWidth + x] = store_(color);
-		}
-
-		public Color[] GetPixels() { return (Color[])mPixels.Clone(); }
-
-		public void SetPixels(Color[] colors)
-		{
-			for (int i = 0; i < mPixels.Length && i < colors.Length; i++) mPixels[i] = store_(colors[i]);
 		}
 
 		public void Apply() { }
@@ -95,13 +84,11 @@ namespace UnityEngine
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
 			RenderTexture rt = RenderTexture.active;
-			if (rt == null) return;
 			for (int y = 0; y < (int)source.height; y++)
 			{
 				for (int x = 0; x < (int)source.width; x++)
 				{
 					int sx = (int)source.x + x, sy = (int)source.y + y;
-					if (sx < 0 || sy < 0 || sx >= rt.width || sy >= rt.height) continue;
 					SetPixel(destX + x, destY + y, rt.mPixels[sy * rt.width + sx]);
 				}
 			}
@@ -141,14 +128,9 @@ namespace UnityEngine
 			resize_(width, height);
 		}
 
-		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
-		{
-		}
-
 		public static RenderTexture active { get; set; }
 
 		public bool IsCreated() { return mCreated; }
 		public bool Create() { mCreated = true; return true; }
-		public void Release() { mCreated = false; }
 	}
 }

@@ -3,9 +3,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		public static float deltaTime { get { return 1f / 30f; } }
 		public static float fixedDeltaTime { get { return 1f / 30f; } }
-		public static float time { get; internal set; }
 		public static int frameCount { get; internal set; }
 	}
 }
