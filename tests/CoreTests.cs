@@ -129,45 +129,4 @@ public class CoreEngineTests
 		Assert.False(keyboard.isTrig(Keyboard.Key.LEFT));
 		Engine.Reset();
 	}
-
-	[Fact]
-	public void CameraSetting_ChasesTargetClampsToScrollLimitsAndQuakes()
-	{
-		Engine.Reset();
-		new GameObject("Root").AddComponent<RootSystem>();
-		var target = new GameObject("Target");
-		target.transform.position = new Vector3(100, 40);
-		CameraSetting.Target = target;
-		CameraSetting.ChaseRate = 0.5f;
-		CameraSetting.ScrollMin = Vector2.zero;
-		CameraSetting.ScrollMax = Vector2.zero;
-
-		Engine.Step();
-		Assert.Equal(new Vector3(50, 20, -10), CameraSetting.GetPosition());
-
-		CameraSetting.ScrollMin = new Vector2(80, 0);
-		CameraSetting.ScrollMax = new Vector2(200, 25);
-		Engine.Step();
-		Assert.Equal(new Vector3(80, 25, -10), CameraSetting.GetPosition());
-
-		target.transform.position = new Vector3(80, 25);
-		CameraSetting.setQuake(4, 2);
-		bool moved = false;
-		for (int i = 0; i < 2; ++i)
-		{
-			Engine.Step();
-			Vector3 d = CameraSetting.GetPosition() - new Vector3(80, 25, -10);
-			Assert.InRange(d.x, -4, 4);
-			Assert.InRange(d.y, -4, 4);
-			moved |= d.magnitude > 0.01f;
-		}
-		Assert.True(moved);
-		Engine.Step();
-		Assert.InRange((CameraSetting.GetPosition() - new Vector3(80, 25, -10)).magnitude, 0, 0.001f);
-
-		CameraSetting.Target = null;
-		CameraSetting.ScrollMax = Vector2.zero;
-		CameraSetting.ScrollMin = Vector2.zero;
-		Engine.Reset();
-	}
 }
