@@ -15,10 +15,7 @@ namespace MelbeFen.Graphic
 
         public static void addTexture(Texture texture)
         {
-            if (!sTexture.Contains(texture))
-            {
-                sTexture.Add(texture);
-            }
+            sTexture.Add(texture);
 
             if (sWindow == null)
             {

@@ -45,11 +45,6 @@ namespace MelbeFen.Object
 			transform.localScale = new Vector3(DrawScale.x, DrawScale.y, 1.0f);
 			mRenderer.sortingOrder = DrawOrder;
 
-			if (mTexture == null)
-			{
-				return;
-			}
-
 			Texture2D image = mTexture.getImage(DrawIndex);
 			Vector2 pivot = mTexture.getPivot();
 			Vector2 size = new Vector2(image.width, image.height);

@@ -19,8 +19,6 @@ namespace MelbeFen.Object
 		{
 			base.loadImage(path, num, center);
 			mNum = num;
-			mFrame = 0;
-			mIsEnd = false;
 		}
 
 		public override void LateUpdate()
@@ -30,7 +28,7 @@ namespace MelbeFen.Object
 				DrawIndex = mFrame;
 				++mFrame;
 			}
-			else if (0 < mNum && !mIsEnd)
+			else if (!mIsEnd)
 			{
 				mIsEnd = true;
 				if (AnimEndCallBack != null)

@@ -23,7 +23,7 @@ namespace MelbeFen.Primitive
         {
             int num = mVertex.Count / getVertexNum_();
 
-            // Pooled objects destroyed from outside (a scene reset) are made again.
+            // Pooled objects destroyed from outside are made again.
             mPrimitive.RemoveAll(obj => obj == null);
 
             while (mPrimitive.Count < num)

@@ -8,28 +8,23 @@ namespace MelbeFen.ToolBase
 	/// function (coordinates relative to the window). A subclass collects the rects it uses with
 	/// addGUIRect_ during calcWindow, and applyGUIRect_ fits the window to them.
 	/// </summary>
-	public class ToolWindow : MonoBehaviour
+	public abstract class ToolWindow : MonoBehaviour
 	{
 		private const float cMargin = 10.0f;
 		private static int sWindowId = 0;
 
-		protected Rect mWindowRect = new Rect(cMargin, cMargin, 200, 100);
+		protected Rect mWindowRect;
 		private int mWindowId;
 		private List<Rect> mGUIRect = new List<Rect>();
 
-		public virtual string getName()
-		{
-			return "";
-		}
+		public abstract string getName();
 
-		public virtual void calcWindow()
-		{
-		}
+		public abstract void calcWindow();
 
 		/// <summary>
 		/// Gives the window its id and its place at the top left.
 		/// </summary>
-		public void initialize()
+		protected void initialize()
 		{
 			mWindowId = sWindowId++;
 			mWindowRect = new Rect(cMargin, cMargin, 200, 100);
@@ -53,12 +48,10 @@ namespace MelbeFen.ToolBase
 		}
 
 		/// <summary>
-		/// The window becomes as large as the collected rects reach, plus a margin; without rects
-		/// it keeps its size.
+		/// The window becomes as large as the collected rects reach, plus a margin.
 		/// </summary>
 		protected void applyGUIRect_()
 		{
-			if (mGUIRect.Count == 0) return;
 			float w = 0.0f;
 			float h = 0.0f;
 			foreach (Rect rect in mGUIRect)

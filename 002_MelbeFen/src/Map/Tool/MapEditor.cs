@@ -71,12 +71,12 @@ namespace MelbeFen.Map.Tool
 		}
 
 		/// <summary>
-		/// Makes sprite index of TileMgr's list the one new tiles use; none when out of range.
+		/// Makes sprite index of TileMgr's list the one new tiles use; none when the list is shorter.
 		/// </summary>
 		public void selectSprite(int index)
 		{
 			List<TileMgr.TileSpriteInfo> list = MapMgr.instance.TileMgr.getTileSpriteInfo();
-			if (index < 0 || index >= list.Count)
+			if (index >= list.Count)
 			{
 				CurrentTilePath = "";
 				return;

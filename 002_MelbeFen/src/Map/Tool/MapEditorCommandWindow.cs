@@ -94,7 +94,7 @@ namespace MelbeFen.Map.Tool
 				List<string> files = RootSystem.OpenSaveFileDialog("マップ|*.mapdata");
 				if (files.Count > 0)
 				{
-					saveMap(toLocalPath_(files[0]));
+					saveMap_(toLocalPath_(files[0]));
 				}
 			}
 			this.applyGUIRect_();
@@ -105,7 +105,7 @@ namespace MelbeFen.Map.Tool
 		/// Writes path (.mapdata: the scroll limits as MapMgr.loadData reads them) and the .floor,
 		/// .tile and .sprlist files beside it.
 		/// </summary>
-		public static void saveMap(string path)
+		private static void saveMap_(string path)
 		{
 			MapMgr mgr = MapMgr.instance;
 			BinaryData data = new BinaryData();

@@ -76,9 +76,7 @@ namespace MelbeFen.Map.Tool
 		public override void doMove(Vector3 move)
 		{
 			Tile parent = mTile.Parent;
-			// Bounded by the item count, so a loop of parents ends.
-			int count = Selector.Items.Count;
-			for (Tile p = parent; p && count > 0; p = p.Parent, --count)
+			for (Tile p = parent; p; p = p.Parent)
 			{
 				if (Selector.getSelectedItem().IndexOf(Selector.searchItem(p)) >= 0) return;
 			}

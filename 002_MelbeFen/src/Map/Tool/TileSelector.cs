@@ -20,8 +20,7 @@ namespace MelbeFen.Map.Tool
 			List<MapObjectItem<Tile>> ret = new List<MapObjectItem<Tile>>();
 			foreach (Tile tile in MapMgr.instance.TileMgr.getTileListSortByDrawOrder())
 			{
-				MapObjectItem<Tile> item = searchItem(tile);
-				if (item != null) ret.Add(item);
+				ret.Add(searchItem(tile));
 			}
 			return ret;
 		}
