@@ -42,7 +42,7 @@ namespace MelbeFen.Sound
                 string url = "file:///" + Application.dataPath + "/../" + path;
                 WWW www = new WWW(url);
                 while(!www.isDone) {};
-                LogWindow.AddLog("Bgm", "Done. " + url);
+                LogWindow.AddLog("Sound", "Done. " + url);
                 if (path.EndsWith(".ogg"))
                 {
                     mAudioClip = www.GetAudioClip(false, false, AudioType.OGGVORBIS);
