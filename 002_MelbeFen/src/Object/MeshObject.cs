@@ -28,7 +28,11 @@ namespace MelbeFen.Object
 
 		private void Awake()
 		{
+			// The quad's layout is fixed; LateUpdate only moves its four corners.
 			mMesh = new Mesh();
+			mMesh.vertices = new Vector3[4];
+			mMesh.uv = new Vector2[] { new Vector2(0, 1), new Vector2(1, 1), new Vector2(0, 0), new Vector2(1, 0) };
+			mMesh.triangles = new int[] { 0, 1, 2, 2, 1, 3 };
 			gameObject.AddComponent<MeshFilter>().sharedMesh = mMesh;
 			mRenderer = gameObject.AddComponent<MeshRenderer>();
 			mRenderer.material = new Material(Shader.Find("Sprites/Default"));
@@ -57,8 +61,6 @@ namespace MelbeFen.Object
 				Math.mul(new Vector2(lt.x, rb.y) + VtxOffsetLB, size),
 				Math.mul(rb + VtxOffsetRB, size),
 			};
-			mMesh.uv = new Vector2[] { new Vector2(0, 1), new Vector2(1, 1), new Vector2(0, 0), new Vector2(1, 0) };
-			mMesh.triangles = new int[] { 0, 1, 2, 2, 1, 3 };
 			mRenderer.material.mainTexture = image;
 		}
 
