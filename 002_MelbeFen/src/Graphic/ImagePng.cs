@@ -203,11 +203,13 @@ namespace MelbeFen.Graphic
 						{
 							// The first partly transparent pixel ends the whole pass, so later
 							// pixels are left unchanged.
+							mTexture.Apply();
 							return;
 						}
 					}
 				}
 			}
+			mTexture.Apply();
 		}
 
         /// <summary>
