@@ -111,6 +111,9 @@ public class StageTests
 		near(new Vector2(700, 500), floors[7].getPosition() + floors[7].getScaledVector(), 0.001f);
 		mgr.entryFloor(new Vector3(-296, 500), new Vector3(0, 50));
 		near(new Vector2(-296, 500), floors[8].getPosition(), 0);
+		// Both ends joining the same end point make no floor.
+		mgr.entryFloor(new Vector3(-299, 501), new Vector3(1, -1));
+		Assert.Equal(9, floors.Count);
 
 		// The player runs right, climbs the step and stops at the right wall.
 		TestUtil.Step(90, KeyCode.RightArrow);

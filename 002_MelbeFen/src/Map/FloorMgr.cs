@@ -110,6 +110,12 @@ namespace MelbeFen.Map
 				LogWindow.AddLog("MapEditor", "点が近いので補正しました");
 			}
 
+			// Both ends may snap to the same point, which gives a zero-length floor too.
+			if (pos == end_pos)
+			{
+				return;
+			}
+
 			GameObject obj = new GameObject("Floor");
 
 			obj.transform.position = pos;
