@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using MelbeFen;
@@ -137,15 +138,25 @@ public class StageTests
 
 		// The sprite list saved beside the map is the shipped list, and loads back.
 		string list = "data/Map/TestMap/StageTest.sprlist";
+		CultureInfo culture = CultureInfo.CurrentCulture;
 		try
 		{
 			mgr.saveSpriteList(list);
 			Assert.Equal(File.ReadAllText("data/Map/TestMap/MainField.sprlist"), File.ReadAllText(list));
 			mgr.loadSpriteList(list);
 			Assert.Equal(3, mgr.getTileSpriteInfo().Count);
+
+			// A culture with a comma decimal writes and reads the same list.
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			mgr.getTileSpriteInfo()[0].getTexture().Center = new Vector2(16.5f, 32);
+			mgr.saveSpriteList(list);
+			mgr.loadSpriteList(list);
+			Assert.Equal(new Vector2(16.5f, 32), mgr.getTileSpriteInfo()[0].getTexture().Center);
+			Assert.Equal("data/Map/TestMap/Grass.png", mgr.getTileSpriteInfo()[0].getPath());
 		}
 		finally
 		{
+			CultureInfo.CurrentCulture = culture;
 			File.Delete(list);
 		}
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using MelbeFen.Basis;
 using MelbeFen.Graphic;
 using MelbeFen.ToolBase;
@@ -208,10 +209,10 @@ namespace MelbeFen.Map
 						// file's folder. Fields are split on commas, so a path that contains one
 						// cannot be read back.
 						s = s + info.getNum().ToString() + ",";
-						// ToString uses the current culture; where that gives a comma decimal the
-						// line gets an extra field and reads back wrong.
-						s = s + info.getTexture().Center.x.ToString() + ",";
-						s = s + info.getTexture().Center.y.ToString() + ",";
+						// Numbers are written with a point decimal in every culture, so a comma
+						// never adds a field.
+						s = s + info.getTexture().Center.x.ToString(CultureInfo.InvariantCulture) + ",";
+						s = s + info.getTexture().Center.y.ToString(CultureInfo.InvariantCulture) + ",";
 						string img_path = info.getPath().Replace("\\", "/");
 						string baseDir = Path.GetDirectoryName(path).Replace("\\","/") + "/";
 						// Paths outside the list's folder are written as they are; loadSpriteList
@@ -247,7 +248,7 @@ namespace MelbeFen.Map
 						string line = sr.ReadLine();
 						string[] splits = line.Split(',');
 						int num = int.Parse(splits[0]);
-						Vector2 center = new Vector2(float.Parse(splits[1]), float.Parse(splits[2]));
+						Vector2 center = new Vector2(float.Parse(splits[1], CultureInfo.InvariantCulture), float.Parse(splits[2], CultureInfo.InvariantCulture));
 						string currentDir = Path.GetDirectoryName(path).Replace("\\", "/") + "/";
 						string img_path = currentDir + splits[3];
 						mTileSpriteInfo.Add(new TileSpriteInfo(img_path, num, center));
