@@ -188,6 +188,13 @@ public class StageTests
 		Assert.True(cam.x > 50);
 		near(new Vector2(100 + cam.x * 0.5f, 150 + cam.y * 0.5f), tiles[2].transform.position);
 		near(tiles[1].Position, tiles[1].transform.position);
+
+		// A loop of parents above a tile is broken where the walk up comes back.
+		tiles[1].Parent = tiles[2];
+		tiles[2].Parent = tiles[1];
+		Assert.Same(tiles[1], tiles[0].Root);
+		Assert.Null(tiles[1].Parent);
+		TestUtil.Step(1);
 	}
 
 	[Fact]

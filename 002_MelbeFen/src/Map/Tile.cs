@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using MelbeFen;
 using MelbeFen.Object;
@@ -254,17 +255,23 @@ namespace MelbeFen.Map {
 
     /// <summary>
     /// Walks up the parents. If the walk comes back to this tile, the loop is broken by detaching
-    /// this tile, and this tile is returned as the root.
+    /// this tile, and this tile is returned as the root. A loop higher up is broken at the tile
+    /// where the walk first comes back, and that tile is returned.
     /// </summary>
     public Tile Root {
       get {
         Tile parent = Parent;
         if(parent == null) return this;
         Tile start = this;
+        HashSet<Tile> walked = new HashSet<Tile>();
         do {
           Tile current = parent;
           parent = parent.Parent;
           if(parent == null) return current;
+          if(!walked.Add(current)) {
+            current.Parent = null;
+            return current;
+          }
         } while(parent != start);
 
         LogWindow.AddLog("Tile", "親子関係の循環を検知したため回避します");
