@@ -152,9 +152,11 @@ public class EditorTests
 		Tile tile = NewTile(new Vector3(0, -40));
 		TestUtil.Step(1);
 		Click(Grab(tile));
+		float z = tile.Position.z;
 		// The tile column's position row: label at x 220, then the x and y fields 48 wide.
 		ClickWindow<InformationWindow>(280, 40, "\b\b\b\b\b\b\b\b50");
 		AssertNear(new Vector2(50, -40), tile.Position);
+		Assert.Equal(z, tile.Position.z);
 	}
 
 	[Fact]

@@ -808,8 +808,8 @@ namespace MelbeFen.Map {
           if(set_val != null) this.IsApplyGlobalWind = set_val.BoolValue;
           return new Util.ParamObj(this.IsApplyGlobalWind);
         case "Position":
-          // Only x and y come from the script's Vector2 value.
-          if(set_val != null) this.Position = set_val.Vector2Value;
+          // Only x and y come from the script's Vector2 value; z keeps the depth order from Start.
+          if(set_val != null) this.Position = new Vector3(set_val.Vector2Value.x, set_val.Vector2Value.y, this.Position.z);
           return new Util.ParamObj(new Vector2(this.Position.x, this.Position.y));
         case "DrawScale":
           if(set_val != null) this.DrawScale = set_val.Vector2Value;
