@@ -215,8 +215,36 @@ public class StageTests
 		Assert.True(max > 0.01f, "sway " + max);
 		Assert.Equal(grass.WindInfo[0].Offset, (Vector2)grass.VtxOffsetLT);
 
+		// Switched off while swaying, the grass still settles back.
+		grass.IsApplyLocalWind = false;
 		TestUtil.Step(200);
 		Assert.True(sway() < max * 0.01f, "settled " + sway() + " of " + max);
+		Assert.Equal(grass.WindInfo[0].Offset, (Vector2)grass.VtxOffsetLT);
+
+		// A swaying child keeps the angle its parent gives it; its own sway is added only when drawn.
+		Tile flower = MapMgr.instance.TileMgr.getTileList()[0];
+		flower.IsApplyLocalWind = true;
+		foreach (Tile.WindPower w in flower.WindInfo)
+		{
+			w.RotateRate = 0.5f;
+		}
+		for (int i = 0; i < 15; ++i)
+		{
+			TestUtil.Step(1, KeyCode.LeftArrow);
+			Assert.InRange(flower.DrawAngle, -0.001f, 0.001f);
+		}
+		Assert.True(flower.WindInfo.Max(w => Mathf.Abs(w.Rotate)) > 0.1f);
+
+		// A circle wind points away from its centre and fades outward; a directional one points its
+		// way. Both are decoded from the wind texture.
+		WindMgr wind = MapMgr.instance.WindMgr;
+		Vector3 at = new Vector3(100, 50), left = new Vector3(-100, 50);
+		wind.addWind(new WindMgr.WindInfo { Type = WindMgr.WindInfo.TypeId.cCircle, Pos = at, Size = Vector2.one * 128 });
+		wind.addWind(new WindMgr.WindInfo { Type = WindMgr.WindInfo.TypeId.cDirectionalCircle, Pos = left, Size = Vector2.one * 128, Direction = new Vector2(-1, 0) });
+		wind.update();
+		near(new Vector2(0.395f, 0.395f), wind.getWindVector(at + new Vector3(20, 20)), 0.05f);
+		Assert.True(wind.getWindVector(at + new Vector3(2, 2)).magnitude < 0.3f);
+		near(new Vector2(-1, 0), wind.getWindVector(left), 0.05f);
 	}
 
 	[Fact]

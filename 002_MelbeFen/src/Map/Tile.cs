@@ -468,7 +468,7 @@ namespace MelbeFen.Map {
         float base_dir = mParent.DrawAngle + mParent.mWindRotate;
         Position.x = mParent.Position.x + Math.lengthdir_x(mParentDis, base_dir + mParentDir);
         Position.y = mParent.Position.y + Math.lengthdir_y(mParentDis, base_dir + mParentDir);
-        DrawAngle = mParentAngle + base_dir + mWindRotate;
+        DrawAngle = mParentAngle + base_dir;
       }
       if(null != mTexture) {
         // Half a texel in UV units. This turns world wind into a vertex offset of matching size
@@ -497,27 +497,25 @@ namespace MelbeFen.Map {
           WindInfo[wi].updateRotate();
         }
 
-        if(IsApplyLocalWind) {
-          VtxOffsetLT = WindInfo[(int)CornerId.cTL].Offset;
-          VtxOffsetRT = WindInfo[(int)CornerId.cTR].Offset;
-          VtxOffsetLB = WindInfo[(int)CornerId.cBL].Offset;
-          VtxOffsetRB = WindInfo[(int)CornerId.cBR].Offset;
+        VtxOffsetLT = WindInfo[(int)CornerId.cTL].Offset;
+        VtxOffsetRT = WindInfo[(int)CornerId.cTR].Offset;
+        VtxOffsetLB = WindInfo[(int)CornerId.cBL].Offset;
+        VtxOffsetRB = WindInfo[(int)CornerId.cBR].Offset;
 
-          // Both start at 0, so max_rot is never below 0 and min_rot is never above 0.
-          float max_rot = 0.0f;
-          float min_rot = 0.0f;
-          max_rot = Mathf.Max(max_rot, WindInfo[(int)CornerId.cTL].Rotate);
-          max_rot = Mathf.Max(max_rot, WindInfo[(int)CornerId.cTR].Rotate);
-          max_rot = Mathf.Max(max_rot, WindInfo[(int)CornerId.cBL].Rotate);
-          max_rot = Mathf.Max(max_rot, WindInfo[(int)CornerId.cBR].Rotate);
-          min_rot = Mathf.Min(min_rot, WindInfo[(int)CornerId.cTL].Rotate);
-          min_rot = Mathf.Min(min_rot, WindInfo[(int)CornerId.cTR].Rotate);
-          min_rot = Mathf.Min(min_rot, WindInfo[(int)CornerId.cBL].Rotate);
-          min_rot = Mathf.Min(min_rot, WindInfo[(int)CornerId.cBR].Rotate);
-          // The strongest clockwise pull plus the strongest counter-clockwise pull: corners at 3
-          // and -1 give 2, so opposite pulls cancel.
-          mWindRotate = max_rot + min_rot;
-        }
+        // Both start at 0, so max_rot is never below 0 and min_rot is never above 0.
+        float max_rot = 0.0f;
+        float min_rot = 0.0f;
+        max_rot = Mathf.Max(max_rot, WindInfo[(int)CornerId.cTL].Rotate);
+        max_rot = Mathf.Max(max_rot, WindInfo[(int)CornerId.cTR].Rotate);
+        max_rot = Mathf.Max(max_rot, WindInfo[(int)CornerId.cBL].Rotate);
+        max_rot = Mathf.Max(max_rot, WindInfo[(int)CornerId.cBR].Rotate);
+        min_rot = Mathf.Min(min_rot, WindInfo[(int)CornerId.cTL].Rotate);
+        min_rot = Mathf.Min(min_rot, WindInfo[(int)CornerId.cTR].Rotate);
+        min_rot = Mathf.Min(min_rot, WindInfo[(int)CornerId.cBL].Rotate);
+        min_rot = Mathf.Min(min_rot, WindInfo[(int)CornerId.cBR].Rotate);
+        // The strongest clockwise pull plus the strongest counter-clockwise pull: corners at 3
+        // and -1 give 2, so opposite pulls cancel.
+        mWindRotate = max_rot + min_rot;
       }
       
       // Base update comes first; the rotation and position below are then set from this tile's own

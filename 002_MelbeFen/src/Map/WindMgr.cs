@@ -65,9 +65,9 @@ namespace MelbeFen.Map
 					Vector2 vec = new Vector2(x, y) - new Vector2(16, 16);
 					float length = vec.magnitude;
 					float alpha = Mathf.Max(0.0f, 1.0f - (length / 16.0f));
-					vec /= length;
-					// The centre texel has length 0, so dividing gives NaN there.
-					vec += new Vector2(0.5f, 0.5f);
+					// The direction is halved into 0..1, as getWindVector decodes it. The centre
+					// texel has length 0 and keeps a zero direction.
+					vec = vec.normalized * 0.5f + new Vector2(0.5f, 0.5f);
 					mEmissionCircleWind.SetPixel(x, y, new Color(vec.x, vec.y, 0.0f, alpha));
 				}
 			}
@@ -132,7 +132,7 @@ namespace MelbeFen.Map
 						{
 							pos -= info.Size * 0.5f;
 
-							mMaterial.SetColor("_Color", new Color(info.Direction.x, info.Direction.y, 0, info.Power));
+							mMaterial.SetColor("_Color", new Color(info.Direction.x * 0.5f + 0.5f, info.Direction.y * 0.5f + 0.5f, 0, info.Power));
 							Graphics.DrawTexture(new Rect(pos, info.Size), mWhiteCircleWind, mMaterial);
 						}
 						break;
