@@ -399,7 +399,9 @@ public class StageTests
 		TestUtil.Step(1);
 		Func<string, GameObject[]> shown = name => UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == name && g.activeSelf).ToArray();
 		Assert.Contains(shown("PrimitiveSphere"), g => ((Vector2)g.transform.position - new Vector2(100, 50)).magnitude < 0.01f);
-		near(new Vector2(100, 50), shown("PrimitiveText").Single(g => g.GetComponent<TextMesh>().text == "Label").transform.position);
+		GameObject label = shown("PrimitiveText").Single(g => g.GetComponent<TextMesh>().text == "Label");
+		near(new Vector2(100, 50), label.transform.position);
+		Assert.NotNull(label.GetComponent<TextMesh>().font);
 		int pooled = UnityEngine.Object.FindObjectsOfType<GameObject>(true).Count(g => g.name == "PrimitiveText");
 		MapMgr.instance.AreaObjMgr.remove(area);
 		TestUtil.Step(1);

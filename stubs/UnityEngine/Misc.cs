@@ -18,6 +18,9 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static Object Load(string path) { return null; }
+
+		// The engine's own built-in assets, such as its default font.
+		public static T GetBuiltinResource<T>(string path) where T : Object, new() { return new T(); }
 	}
 
 	public static class Screen

@@ -20,14 +20,14 @@ namespace UnityEngine
 
 		public int sortingOrder { get; set; }
 
-		// Reading material gives this renderer its own copy of the shared one, as in Unity.
+		// Reading material gives this renderer its own copy of the shared one, as in Unity; none is set at first.
 		public Material material
 		{
 			get
 			{
-				if (!mInstanced)
+				if (!mInstanced && mMaterial != null)
 				{
-					mMaterial = mMaterial != null ? new Material(mMaterial) : new Material(Shader.Find("Standard"));
+					mMaterial = new Material(mMaterial);
 					mInstanced = true;
 				}
 				return mMaterial;
@@ -40,10 +40,17 @@ namespace UnityEngine
 	{
 	}
 
+	// The font's material holds its glyphs; a text mesh is drawn only with a font and that material.
+	public class Font : Object
+	{
+		public Material material { get; } = new Material(Shader.Find("GUI/Text Shader"));
+	}
+
 	public class TextMesh : Component
 	{
 		public string text { get; set; } = "";
 		public int fontSize { get; set; }
+		public Font font { get; set; }
 
 		internal override void onAdded_()
 		{

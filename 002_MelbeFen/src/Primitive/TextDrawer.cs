@@ -47,9 +47,11 @@ namespace MelbeFen.Primitive
             // objects itself.
             obj.hideFlags = HideFlags.HideAndDontSave;
 
-            obj.AddComponent<TextMesh>();
+            TextMesh text_mesh = obj.AddComponent<TextMesh>();
+            text_mesh.font = Resources.GetBuiltinResource<Font>("Arial.ttf");
 
             MeshRenderer obj_renderer = obj.GetComponent<MeshRenderer>();
+            obj_renderer.material = text_mesh.font.material;
 
             mPrimitive.Add(obj);
         }
