@@ -298,11 +298,11 @@ namespace MelbeFen
                 {
                     if( MoveHorizon != 0.0f )
                     {
-                        State = StateKind.Normal;
+                        State = StateKind.GroundMove;
                     }
                     else
                     {
-                        State = StateKind.GroundMove;
+                        State = StateKind.Normal;
                     }
                 }
 

@@ -129,10 +129,9 @@ namespace MelbeFen
                                 // 距離チェック
                                 float len = (source.Position - target.Position).magnitude;
 
-                                // The source contributes its Size.x and the target its Size.y as
-                                // radii. The test is strict, so when the distance equals the sum
-                                // it counts as no hit.
-                                if( source.Size.x + target.Size.y > len )
+                                // Each circle's radius is its Size.x, as drawn. The test is strict,
+                                // so when the distance equals the sum it counts as no hit.
+                                if( source.Size.x + target.Size.x > len )
                                 {
                                     return true;
                                 }

@@ -57,7 +57,7 @@ namespace MelbeFen.Sound
             {
                 LogWindow.AddLog("Bgm", "Load From Resources");
                 // Otherwise the path, without its extension, is taken as a Resources path.
-                string resourcesPath = Path.GetDirectoryName(path) + "/" + Path.GetFileNameWithoutExtension(path);
+                string resourcesPath = Path.ChangeExtension(path, null);
                 mAudioClip = Resources.Load(resourcesPath) as AudioClip;
             }
             // Always returns true; mAudioClip may be null.

@@ -55,7 +55,7 @@ namespace MelbeFen.Sound
             else
             {
                 LogWindow.AddLog("Sound", "Load From Resources");
-                string resourcesPath = Path.GetDirectoryName(path) + "/" + Path.GetFileNameWithoutExtension(path);
+                string resourcesPath = Path.ChangeExtension(path, null);
                 mAudioClip = Resources.Load(resourcesPath) as AudioClip;
             }
             return true;
