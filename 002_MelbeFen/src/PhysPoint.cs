@@ -57,7 +57,7 @@ namespace MelbeFen
             // Getter
 
             /// <summary>
-            /// RigitBody2Dの参照
+            /// Rigidbody2Dの参照
             /// </summary>
             public Rigidbody2D getRigidbody()
             {

@@ -65,14 +65,14 @@ namespace MelbeFen.Doll
                 }
             }
 
-            public Parts Orner;
+            public Parts Owner;
             public Parts Parent = null;
             public PhysPoint Root = new PhysPoint();
             public PhysPoint Tip = new PhysPoint();
             public float BaseAngle;
 
             public float SpringRate = 0.1f;
-            public float DumperRate = 0.02f;
+            public float DamperRate = 0.02f;
             public float Length = 8.0f;
             public bool IsSleep = true;
 
@@ -88,7 +88,7 @@ namespace MelbeFen.Doll
                     return Parent.Position;
                 }
 
-                return Orner.Position;
+                return Owner.Position;
             }
 
             /// <summary>
@@ -152,10 +152,10 @@ namespace MelbeFen.Doll
 
                 // Turns the gravity direction into a tilt: with the default RagDollGravDir of -90
                 // the term is 0, so gravity acts along the base angle alone.
-                realAngle -= Orner.RagDollGravDir + 90.0f;
+                realAngle -= Owner.RagDollGravDir + 90.0f;
                 // Mirrors the tilt when the doll is flipped, so gravity falls the same way on
                 // screen.
-                realAngle *= -Orner.Root.Frip;
+                realAngle *= -Owner.Root.Frip;
 
                 Root.update(realAngle);
                 Tip.update(realAngle);
@@ -231,7 +231,7 @@ namespace MelbeFen.Doll
 
             // 始点ボーン
             mPhysInfo.IsSleep = !IsRagDoll;
-            mPhysInfo.Orner = this;
+            mPhysInfo.Owner = this;
             // Refreshed every call, so reparenting takes effect on the next physics step.
             mPhysInfo.Parent = Parent;
             mPhysInfo.update();

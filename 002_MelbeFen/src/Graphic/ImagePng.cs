@@ -62,30 +62,30 @@ namespace MelbeFen.Graphic
             if (System.IO.Path.GetExtension(path) == ".spr")
             {
                 // まだほんとうの画像ファイルがあるか探す
-                string file3 = System.IO.Path.ChangeExtension(path, "png");
+                string png_path = System.IO.Path.ChangeExtension(path, "png");
                 // A .png beside the .spr takes priority and is read as is, without XOR.
-                if (System.IO.File.Exists(file3))
+                if (System.IO.File.Exists(png_path))
                 {
                     // あったので暗号解除しない
-                    BinaryData work = new BinaryData(file3);
+                    BinaryData work = new BinaryData(png_path);
                     data = work.getData();
                 }
                 else
                 {
                     // なかったら暗号解除
                     BinaryData work = new BinaryData(path);
-                    byte[] key = work.getData();
+                    byte[] crypt_data = work.getData();
                     // The buffer is one byte longer than the file. Every byte but the last is
                     // XORed with DecryptKey; the last is set to a fixed value, not read from the
                     // file.
-                    byte[] file2 = new byte[key.Length + 1];
+                    byte[] plain_data = new byte[crypt_data.Length + 1];
 
-                    for (int i = 0; i < key.Length; ++i)
+                    for (int i = 0; i < crypt_data.Length; ++i)
                     {
-                        file2[i] = (byte)(DecryptKey ^ key[i]);
+                        plain_data[i] = (byte)(DecryptKey ^ crypt_data[i]);
                     }
-                    file2[key.Length] = 0x82;   // 末尾に1バイト付加
-                    data = file2;
+                    plain_data[crypt_data.Length] = 0x82;   // 末尾に1バイト付加
+                    data = plain_data;
                 }
             }
             else
@@ -95,12 +95,12 @@ namespace MelbeFen.Graphic
                 data = binFile.getData();
 
                 // 対応するsprが存在しなければ暗号化して生成
-                string file2 = System.IO.Path.ChangeExtension(path, "spr");
+                string spr_path = System.IO.Path.ChangeExtension(path, "spr");
                 // The XORed .spr is written only when none exists, so an existing .spr is never
                 // overwritten.
-                if (!System.IO.File.Exists(file2))
+                if (!System.IO.File.Exists(spr_path))
                 {
-                    createCryptImage_(data, file2);
+                    createCryptImage_(data, spr_path);
                 }
             }
 

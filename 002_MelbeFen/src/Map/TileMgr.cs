@@ -75,12 +75,12 @@ namespace MelbeFen.Map
 			new_tile.Position.y = pos.y;
 			mTileList.Add(new_tile);
 		}
-		public int getTileIndex(Tile taregt_tile)
+		public int getTileIndex(Tile target_tile)
 		{
 			int index = 0;
 			foreach (Tile tile in getTileList())
 			{
-				if (taregt_tile == tile) return index;
+				if (target_tile == tile) return index;
 				index++;
 			}
 			return -1;

@@ -307,12 +307,12 @@ namespace MelbeFen.Map.Tool
 			List<MapObjectItem<Type>> master_list = new List<MapObjectItem<Type>>();
 			// Copy takes every item linked to the selection, so a whole group is copied together
 			// even if only one member is selected.
-			foreach (MapObjectItem<Type> seletect_item in getSelectedItem())
+			foreach (MapObjectItem<Type> selected_item in getSelectedItem())
 			{
-				foreach (MapObjectItem<Type> correct_item in seletect_item.getLinkedItem())
+				foreach (MapObjectItem<Type> linked_item in selected_item.getLinkedItem())
 				{
-					if (master_list.IndexOf(correct_item) < 0)
-						master_list.Add(correct_item);
+					if (master_list.IndexOf(linked_item) < 0)
+						master_list.Add(linked_item);
 				}
 			}
 			foreach (MapObjectItem<Type> origin_item in master_list)
