@@ -174,19 +174,19 @@ namespace MelbeFen
                         // 地面滑り
                         case StateKind.GroundMove:
                             float len = Mathf.Abs(MoveHorizon);
-                            Vector2 dif_ = new Vector2(MoveHorizon, 0);
+                            Vector2 ray_vec = new Vector2(MoveHorizon, 0);
 
                             // The ray ahead is only |MoveHorizon| long. On a hit, the body steps
                             // up from the point ahead; on a miss, it steps down. Each follow-up
                             // probe has the same length.
-                            RaycastHit2D hit2 = Physics2D.Raycast(pos, dif_, len, layer_mask);
+                            RaycastHit2D hit2 = Physics2D.Raycast(pos, ray_vec, len, layer_mask);
                             if (hit2.collider != null)
                             {
                                 // 前方に地面があれば上方向を調べる
-                                pos += dif_;
-                                dif_ = Vector2.up * Mathf.Abs(len);
+                                pos += ray_vec;
+                                ray_vec = Vector2.up * Mathf.Abs(len);
 
-                                hit2 = Physics2D.Raycast(pos, dif_, len, layer_mask);
+                                hit2 = Physics2D.Raycast(pos, ray_vec, len, layer_mask);
                                 if (hit2.collider != null)
                                 {
                                     Vector2 dif = hit2.point - getRigidbody().position;
@@ -198,10 +198,10 @@ namespace MelbeFen
                             else
                             {
                                 // 前方に地面がなければ下を調べる
-                                pos += dif_;
-                                dif_ = Vector2.down * Mathf.Abs(len);
+                                pos += ray_vec;
+                                ray_vec = Vector2.down * Mathf.Abs(len);
 
-                                hit2 = Physics2D.Raycast(pos, dif_, len, layer_mask);
+                                hit2 = Physics2D.Raycast(pos, ray_vec, len, layer_mask);
                                 if (hit2.collider != null)
                                 {
                                     Vector2 dif = hit2.point - getRigidbody().position;

@@ -195,26 +195,26 @@ namespace MelbeFen
                 {
                     UnityEngine.Vector3 center_pos = UnityEngine.Vector3.zero;
                     int points = 0;
-                    List<Floor> done_list = new List<Floor>();
-                    List<Floor> done_list2 = new List<Floor>();
-                    // First pass: done_list records floors already seen, and done_list2 collects
+                    List<Floor> seen_list = new List<Floor>();
+                    List<Floor> dup_list = new List<Floor>();
+                    // First pass: seen_list records floors already seen, and dup_list collects
                     // those that show up a second time.
                     foreach (var i in MapEditor.instance.getSelectedFloor())
                     {
-                        if (done_list.IndexOf(i.mFloor) >= 0)
+                        if (seen_list.IndexOf(i.mFloor) >= 0)
                         {
-                            done_list2.Add(i.mFloor);
+                            dup_list.Add(i.mFloor);
                         }
                         else
                         {
-                            done_list.Add(i.mFloor);
+                            seen_list.Add(i.mFloor);
                         }
                     }
                     foreach (var i in MapEditor.instance.getSelectedFloor())
                     {
                         // Floors listed more than once neither add to the average nor get moved
                         // below.
-                        if (done_list2.IndexOf(i.mFloor) >= 0) continue;
+                        if (dup_list.IndexOf(i.mFloor) >= 0) continue;
                         switch (i.mPoint)
                         {
                             case MapEditor.FloorInfo.Point.Root: { center_pos += i.mFloor.getPosition(); ++points; break; }
@@ -228,7 +228,7 @@ namespace MelbeFen
                     // points are moved there.
                     foreach (var i in MapEditor.instance.getSelectedFloor())
                     {
-                        if (done_list2.IndexOf(i.mFloor) >= 0) continue;
+                        if (dup_list.IndexOf(i.mFloor) >= 0) continue;
                         UnityEngine.Vector3 d = UnityEngine.Vector3.zero;
                         switch (i.mPoint)
                         {
@@ -312,10 +312,9 @@ namespace MelbeFen
                             rect_pos.x += item_rect.width;
                             UnityEngine.GUI.Label(item_rect, "風");
                         }
-                        // Although named local_hit, this becomes true when either the local or the
-                        // global wind checkbox shows ticked. The per-slot wind settings appear
-                        // only then.
-                        bool local_hit = false;
+                        // True when either the local or the global wind checkbox shows ticked. The
+                        // per-slot wind settings appear only then.
+                        bool wind_hit = false;
                         {
                             item_rect = this.addGUIRect_(rect_pos, new UnityEngine.Vector2(96, 20));
                             rect_pos.x += item_rect.width;
@@ -323,7 +322,7 @@ namespace MelbeFen
                             // selected tile has the flag set.
                             if (this.mTileGUIItemSyncer.itemCheckbox_(item_rect, "ローカル風", "IsApplyLocalWind"))
                             {
-                                local_hit = true;
+                                wind_hit = true;
                             }
                         }
                         {
@@ -331,11 +330,11 @@ namespace MelbeFen
                             rect_pos.x += item_rect.width;
                             if (this.mTileGUIItemSyncer.itemCheckbox_(item_rect, "グローバル風", "IsApplyGlobalWind"))
                             {
-                                local_hit = true;
+                                wind_hit = true;
                             }
                         }
                         rect_pos.y += item_rect.height;
-                        if (local_hit)
+                        if (wind_hit)
                         {
                             float rect_pos_y_next = rect_pos.y;
                             float rect_pos_y_next_2 = rect_pos.y;
@@ -851,8 +850,8 @@ namespace MelbeFen
                         {
                             // Order must match the integer values of MapEditor.AreaKind, since the
                             // selected grid index is cast directly to it.
-                            string[] chip_str_list = { "スタート位置", "キャラ配置", "BGM変更", "マップ切り替え" };
-                            MapEditor.instance.CurrentAreaMode = (MapEditor.AreaKind)UnityEngine.GUILayout.SelectionGrid((int)MapEditor.instance.CurrentAreaMode, chip_str_list, 1);
+                            string[] kind_str_list = { "スタート位置", "キャラ配置", "BGM変更", "マップ切り替え" };
+                            MapEditor.instance.CurrentAreaMode = (MapEditor.AreaKind)UnityEngine.GUILayout.SelectionGrid((int)MapEditor.instance.CurrentAreaMode, kind_str_list, 1);
                         }
                         UnityEngine.GUILayout.EndScrollView();
                     }
@@ -871,7 +870,7 @@ namespace MelbeFen
                         item_pos.x = bx;
                         {
                             UnityEngine.Rect item_rect = this.addGUIRect_(item_pos, new UnityEngine.Vector2(48, 20));
-                            this.mAreaGUIItemSyncer.itemInput_(this.mAreaScale, item_rect, "サイズ", "Size");
+                            this.mAreaGUIItemSyncer.itemInput_(this.mAreaSize, item_rect, "サイズ", "Size");
                             item_pos.y += 24;
                         }
                         item_pos.x = bx;
@@ -960,9 +959,9 @@ namespace MelbeFen
                 {
                     protected override List<GUIItemBase> getSelectedItem_()
                     {
-                        List<MapAreaObjBase> ret_tile_list = MapMgr.instance.Editor.getSelectedArea();
+                        List<MapAreaObjBase> ret_area_list = MapMgr.instance.Editor.getSelectedArea();
                         List<GUIItemBase> ret_item_list = new List<GUIItemBase>();
-                        foreach (var i in ret_tile_list)
+                        foreach (var i in ret_area_list)
                         {
                             ret_item_list.Add(new AreaGUIItem(i));
                         }
@@ -975,7 +974,7 @@ namespace MelbeFen
                 private UnityEngine.Vector2 mScrollPos = UnityEngine.Vector2.zero;
                 private AreaGUIItemSyncer mAreaGUIItemSyncer = new AreaGUIItemSyncer();
                 private Vector2InputBox mAreaPosition = new Vector2InputBox();
-                private FloatInputBox mAreaScale = new FloatInputBox();
+                private FloatInputBox mAreaSize = new FloatInputBox();
                 private IntInputBox mStartPosId = new IntInputBox();
                 private StringInputBox mDollCreateName = new StringInputBox();
                 private Vector2InputBox mDollCreateOffset = new Vector2InputBox();

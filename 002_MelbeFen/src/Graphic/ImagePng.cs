@@ -239,9 +239,9 @@ namespace MelbeFen.Graphic
         /// <summary>
         /// スプライト作成
         /// </summary>
-        public Sprite createSprite(Vector2 offset)
+        public Sprite createSprite(Vector2 pivot)
         {
-            return Sprite.Create(mTexture, new Rect(0, 0, mWidth, mHeight), offset);
+            return Sprite.Create(mTexture, new Rect(0, 0, mWidth, mHeight), pivot);
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace MelbeFen.Graphic
             // The offset is in pixels, with y measured from the top of a block, and becomes a
             // normalised pivot. For example, width 256, num 4, height 64 and offset (32, 48) give
             // (32/64, 1 - 48/64) = (0.5, 0.25).
-            var direction_offset = new Vector2( offset.x / ( (float)mWidth / num ) , 1.0f - offset.y / mHeight );
+            var pivot = new Vector2( offset.x / ( (float)mWidth / num ) , 1.0f - offset.y / mHeight );
 
             var sprites = new List<Sprite>();
 
@@ -263,7 +263,7 @@ namespace MelbeFen.Graphic
             for ( int i = 0; i < num; ++i )
             {
                 // The 1.0 pixels-per-unit means one pixel spans one world unit.
-                var sprite = Sprite.Create( mTexture, new Rect( block_width * i, 0, block_width, mHeight ), direction_offset, 1.0f );
+                var sprite = Sprite.Create( mTexture, new Rect( block_width * i, 0, block_width, mHeight ), pivot, 1.0f );
 
                 sprites.Add( sprite );
             }

@@ -10,7 +10,7 @@ namespace MelbeFen.Map
 	/// </summary>
 	public class Floor : MonoBehaviour
 	{
-		private Vector3		mFloor;
+		private Vector3		mVector;
 		private Vector3		mNormal;
 		private float		mSize;
 		private float		mFriction;
@@ -19,9 +19,9 @@ namespace MelbeFen.Map
 		{
 			get
 			{
-				// mFloor is the unit direction, so a segment counts as a wall when it is closer to
+				// mVector is the unit direction, so a segment counts as a wall when it is closer to
 				// vertical than horizontal.
-				return Mathf.Abs(mFloor.x) < Mathf.Abs(mFloor.y);
+				return Mathf.Abs(mVector.x) < Mathf.Abs(mVector.y);
 			}
 		}
 
@@ -85,18 +85,18 @@ namespace MelbeFen.Map
 		{
 			// The collider needs the points before any reuse, so Awake must have added it first.
 			mCollider.points = new Vector2[] { Vector2.zero, vec };
-			mFloor = vec;
-			mSize = mFloor.magnitude;
-			mFloor.Normalize();
+			mVector = vec;
+			mSize = mVector.magnitude;
+			mVector.Normalize();
 			// The normal is the direction turned 90° clockwise: direction (1,0) gives normal
 			// (0,-1).
-			mNormal.x = mFloor.y;
-			mNormal.y = -mFloor.x;
+			mNormal.x = mVector.y;
+			mNormal.y = -mVector.x;
 		}
 
 		public Vector3 getVector()
 		{
-			return mFloor;
+			return mVector;
 		}
 
 		public Vector3 getNormal()

@@ -14,15 +14,15 @@ namespace MelbeFen.Sound
         /// Loads each path once; later calls return the same object, even when the first load found
         /// nothing.
         /// </summary>
-        public static BgmData load(string key)
+        public static BgmData load(string path)
         {
             BgmData ret_data = null;
 
-            if (mCache.TryGetValue(key, out ret_data) == false)
+            if (mCache.TryGetValue(path, out ret_data) == false)
             {
                 ret_data = new BgmData();
-                ret_data.load(key);
-                mCache.Add(key, ret_data);
+                ret_data.load(path);
+                mCache.Add(path, ret_data);
             }
 
             return ret_data;
@@ -81,7 +81,7 @@ namespace MelbeFen.Sound
     {
         List<AudioSource> mSourceList = new List<AudioSource>();
 
-        const int cSize = 3;
+        const int cSourceNum = 3;
 
         float mVolume = 0.5f;
 
@@ -112,7 +112,7 @@ namespace MelbeFen.Sound
                 Destroy(gameObject);
             }
 
-            for (int i = 0; i < cSize; ++i)
+            for (int i = 0; i < cSourceNum; ++i)
             {
                 mSourceList.Add(gameObject.AddComponent<AudioSource>());
             }

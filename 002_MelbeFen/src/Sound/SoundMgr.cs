@@ -14,16 +14,16 @@ namespace MelbeFen.Sound
         /// <summary>
         /// Loads each path once, shared by every key that names it.
         /// </summary>
-        public static SoundData load(string key)
+        public static SoundData load(string path)
         {
 
             SoundData ret_data = null;
 
-            if (mCache.TryGetValue(key, out ret_data) == false)
+            if (mCache.TryGetValue(path, out ret_data) == false)
             {
                 ret_data = new SoundData();
-                ret_data.load(key);
-                mCache.Add(key, ret_data);
+                ret_data.load(path);
+                mCache.Add(path, ret_data);
             }
 
             return ret_data;
@@ -72,7 +72,7 @@ namespace MelbeFen.Sound
     {
         List<AudioSource> mSourceList = new List<AudioSource>();
         
-        const int cSize = 16;
+        const int cSourceNum = 16;
 
         float mVolume = 0.5f;
 
@@ -105,7 +105,7 @@ namespace MelbeFen.Sound
                 Destroy(gameObject);
             }
 
-            for (int i = 0; i < cSize; ++i)
+            for (int i = 0; i < cSourceNum; ++i)
             {
                 mSourceList.Add(gameObject.AddComponent<AudioSource>());
             }
@@ -119,7 +119,7 @@ namespace MelbeFen.Sound
         /// </summary>
         public AudioSource getAudioSource()
         {
-            return mSourceList[Interlocked.Increment(ref mCounter) % cSize];
+            return mSourceList[Interlocked.Increment(ref mCounter) % cSourceNum];
         }
 
         public void loadSound(string key, string path)

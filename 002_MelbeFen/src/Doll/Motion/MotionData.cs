@@ -86,16 +86,16 @@ namespace MelbeFen.Doll.Motion
         }
 
         /// <summary>
-        /// Reads name.motbase, then name.motpart. Each record is a kind byte, indexes, then a value
+        /// Reads path.motbase, then path.motpart. Each record is a kind byte, indexes, then a value
         /// whose width depends on the kind; a kind of 0xff ends the file early.
         /// </summary>
-        public void load(string name)
+        public void load(string path)
         {
-            mPath = name;
-            mName = Path.GetFileNameWithoutExtension(name);
+            mPath = path;
+            mName = Path.GetFileNameWithoutExtension(path);
 
             {
-                BinaryData data = new BinaryData(name + ".motbase");
+                BinaryData data = new BinaryData(path + ".motbase");
 
                 // The first two bytes are read and ignored.
                 data.readUnSigned2byte();
@@ -139,7 +139,7 @@ namespace MelbeFen.Doll.Motion
             }
 
             {
-                BinaryData data = new BinaryData(name + ".motpart");
+                BinaryData data = new BinaryData(path + ".motpart");
 
                 data.readUnSigned2byte();
 

@@ -132,24 +132,24 @@ namespace MelbeFen.Map.Tool
 		
 		public void addItem(Type inner_item)
 		{
-			MapObjectItem<Type> tile = doCreateItem();
-			if (tile != null)
+			MapObjectItem<Type> item = doCreateItem();
+			if (item != null)
 			{
 				// A null value creates a new object; if that creation also returns null, nothing
 				// is added.
 				if (inner_item == null)
 				{
-					Type newItem = tile.doCreate();
+					Type newItem = item.doCreate();
 					if (newItem != null)
 					{
-						tile.setItem(newItem);
-						Items.Add(tile);
+						item.setItem(newItem);
+						Items.Add(item);
 					}
 				}
 				else
 				{
-					tile.setItem(inner_item);
-					Items.Add(tile);
+					item.setItem(inner_item);
+					Items.Add(item);
 				}
 			}
 		}
@@ -165,17 +165,17 @@ namespace MelbeFen.Map.Tool
 			{
 				addItem(item);
 			}
-			foreach (MapObjectItem<Type> item_ in Items)
+			foreach (MapObjectItem<Type> item in Items)
 			{
-				if (item_.getItemParent() != null)
+				if (item.getItemParent() != null)
 				{
-					foreach (MapObjectItem<Type> item_parent_ in Items)
+					foreach (MapObjectItem<Type> parent_item in Items)
 					{
 						// Parents are linked only after all items exist, so a parent may come
 						// later in the list.
-						if (compare(item_.getItemParent(), item_parent_.getItem()) == 0)
+						if (compare(item.getItemParent(), parent_item.getItem()) == 0)
 						{
-							item_.Parent = item_parent_;
+							item.Parent = parent_item;
 						}
 					}
 				}
@@ -191,11 +191,11 @@ namespace MelbeFen.Map.Tool
 
 		public MapObjectItem<Type> searchItem(Type inner_item)
 		{
-			foreach (MapObjectItem<Type> _item in Items)
+			foreach (MapObjectItem<Type> item in Items)
 			{
-				if (compare(_item.getItem(), inner_item) == 0)
+				if (compare(item.getItem(), inner_item) == 0)
 				{
-					return _item;
+					return item;
 				}
 			}
 			return null;
@@ -227,11 +227,11 @@ namespace MelbeFen.Map.Tool
 			mSelectedItem.Remove(item);
 			Items.Remove(item);
 			
-			foreach (MapObjectItem<Type> _item in Items)
+			foreach (MapObjectItem<Type> child in Items)
 			{
-				if (_item.Parent == item)
+				if (child.Parent == item)
 				{
-					_item.Parent = null;
+					child.Parent = null;
 				}
 			}
 		}
@@ -244,11 +244,11 @@ namespace MelbeFen.Map.Tool
 				
 				Items.Remove(item);
 				// Children of a deleted item become unparented.
-				foreach (MapObjectItem<Type> _item in Items)
+				foreach (MapObjectItem<Type> child in Items)
 				{
-					if (_item.Parent == item)
+					if (child.Parent == item)
 					{
-						_item.Parent = null;
+						child.Parent = null;
 					}
 				}
 			}
@@ -279,9 +279,9 @@ namespace MelbeFen.Map.Tool
 				return cog;
 			}
 
-			foreach (MapObjectItem<Type> tile in list)
+			foreach (MapObjectItem<Type> item in list)
 			{
-				cog += tile.getPivot();
+				cog += item.getPivot();
 			}
 			
 			cog /= list.Count;
@@ -294,7 +294,7 @@ namespace MelbeFen.Map.Tool
 		
 		public float RotateStartAngle{get; private set;}
 		
-		private void copyTile_(bool is_delete)
+		private void copyItem_(bool is_delete)
 		{
 			// The previous clipboard's GameObjects are destroyed before the new copy is taken.
 			foreach (MapObjectCopyInfo<Type> copy_item in mCopyInfo)
@@ -345,7 +345,7 @@ namespace MelbeFen.Map.Tool
 			}
 		}
 
-		private void pasteTile_()
+		private void pasteItem_()
 		{
 			List<MapObjectItem<Type>> paste_group = new List<MapObjectItem<Type>>();
 			// All pasted items are created before any parent is set, so a parent may come later in
@@ -386,15 +386,15 @@ namespace MelbeFen.Map.Tool
         	{
         		if(isCtrl_() && Input.GetKeyDown(KeyCode.X))
         		{
-        			copyTile_(true);
+        			copyItem_(true);
         		}
         		if(isCtrl_() && Input.GetKeyDown(KeyCode.C))
         		{
-        			copyTile_(false);
+        			copyItem_(false);
         		}
         		if(isCtrl_() && Input.GetKeyDown(KeyCode.V))
         		{
-        			pasteTile_();
+        			pasteItem_();
         		}
 
         		mIsParentSelectMode = Input.GetKey(KeyCode.P);
@@ -630,9 +630,9 @@ namespace MelbeFen.Map.Tool
 			if(mIsParentSelectMode)
 			{
 				Vector3 pos = focused_item == null ? Mouse.Position : focused_item.getPivot();
-        		foreach (MapObjectItem<Type> tile in mSelectedItem)
+        		foreach (MapObjectItem<Type> item in mSelectedItem)
 	        	{
-	        		PrimitiveDrawer.AddLine(tile.getPivot(), pos, new Color(1,1,0,0.5f));
+	        		PrimitiveDrawer.AddLine(item.getPivot(), pos, new Color(1,1,0,0.5f));
 	        	}
 			}
         	
