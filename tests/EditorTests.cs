@@ -60,7 +60,7 @@ public class EditorTests
 	// A point of a tile away from its pivot and corner handles, where a press grabs the tile.
 	static Vector3 Grab(Tile tile)
 	{
-		return (Vector3)tile.getTL() + ((Vector3)tile.getBR() - (Vector3)tile.getTL()) * 0.15f;
+		return tile.getTL() + (tile.getBR() - tile.getTL()) * 0.15f;
 	}
 
 	static Tile NewTile(Vector3 pos)

@@ -213,13 +213,13 @@ public class StageTests
 			max = Mathf.Max(max, sway());
 		}
 		Assert.True(max > 0.01f, "sway " + max);
-		Assert.Equal(grass.WindInfo[0].Offset, (Vector2)grass.VtxOffsetLT);
+		Assert.Equal(grass.WindInfo[0].Offset, grass.VtxOffsetLT);
 
 		// Switched off while swaying, the grass still settles back.
 		grass.IsApplyLocalWind = false;
 		TestUtil.Step(200);
 		Assert.True(sway() < max * 0.01f, "settled " + sway() + " of " + max);
-		Assert.Equal(grass.WindInfo[0].Offset, (Vector2)grass.VtxOffsetLT);
+		Assert.Equal(grass.WindInfo[0].Offset, grass.VtxOffsetLT);
 
 		// A swaying child keeps the angle its parent gives it; its own sway is added only when drawn.
 		Tile flower = MapMgr.instance.TileMgr.getTileList()[0];

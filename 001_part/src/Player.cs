@@ -85,11 +85,9 @@ public partial class Player : ActorBase {
 		if (mDashCount > 0) { mDashCount--; }
 		if (mDashCount < 0) { mDashCount++; }
 
-		string motionName = this.getMotionName();
-
 		// Attack input is buffered here and consumed later by the state branches, so a press
 		// during an attack queues the next combo step.
-		switch (motionName) {
+		switch (this.getMotionName()) {
 			case "Wait":
 			case "Run":
 			case "Dash":
@@ -105,11 +103,9 @@ public partial class Player : ActorBase {
 				break;
 		}
 
-		motionName = this.getMotionName();
-
 		// Jump is allowed out of any attack; the attack motion is swapped for JumpUp2 so the air
 		// branch can time its exit.
-		switch (motionName) {
+		switch (this.getMotionName()) {
 			case "Wait":
 			case "Run":
 			case "Dash":

@@ -36,8 +36,7 @@ public class Root : MonoBehaviour {
 
 		ProcCalculator.IsDraw = true;
 
-		var logWin = new GameObject("LogWindow");
-		LogWindow logWindow = logWin.AddComponent<LogWindow>();
+		new GameObject("LogWindow").AddComponent<LogWindow>();
 
 		DollObject.Regist("Player", typeof(Player));
 

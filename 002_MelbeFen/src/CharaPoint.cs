@@ -184,7 +184,7 @@ namespace MelbeFen
                             {
                                 // 前方に地面があれば上方向を調べる
                                 pos += ray_vec;
-                                ray_vec = Vector2.up * Mathf.Abs(len);
+                                ray_vec = Vector2.up * len;
 
                                 hit2 = Physics2D.Raycast(pos, ray_vec, len, layer_mask);
                                 if (hit2.collider != null)
@@ -199,7 +199,7 @@ namespace MelbeFen
                             {
                                 // 前方に地面がなければ下を調べる
                                 pos += ray_vec;
-                                ray_vec = Vector2.down * Mathf.Abs(len);
+                                ray_vec = Vector2.down * len;
 
                                 hit2 = Physics2D.Raycast(pos, ray_vec, len, layer_mask);
                                 if (hit2.collider != null)

@@ -87,8 +87,7 @@ namespace MelbeFen
                         {
                             foreach (var i in floor_list)
                             {
-                                UnityEngine.Vector2 v = this.mFloorRootPosition.getValue();
-                                i.transform.position = v;
+                                i.transform.position = this.mFloorRootPosition.getValue();
                             }
                         }
                         else if (floor_list.Count > 0 && floor_list.Count == 1)

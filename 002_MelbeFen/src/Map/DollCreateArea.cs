@@ -62,8 +62,6 @@ namespace MelbeFen.Map
 
 		public override Util.ParamObj getParam(string param, Util.ParamObj set_val = null)
 		{
-			Util.ParamObj ret = new Util.ParamObj();
-
 			switch (param)
 			{
 				case "DollName":

@@ -135,9 +135,7 @@ namespace MelbeFen.Map
 
 		public void OnMapEditor()
 		{
-			GameObject go = null;
-
-			go = new GameObject("MapEditor");
+			GameObject go = new GameObject("MapEditor");
 			this.Editor = go.AddComponent<MapEditor>();
 		}
 

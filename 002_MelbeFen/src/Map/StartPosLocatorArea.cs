@@ -24,8 +24,6 @@ namespace MelbeFen.Map
 
 		public override Util.ParamObj getParam(string param, Util.ParamObj set_val = null)
 		{
-			Util.ParamObj ret = new Util.ParamObj();
-
 			if (param == "StartPosId")
 			{
 				if (set_val != null)

@@ -312,24 +312,24 @@ namespace MelbeFen.Map {
       this.setTexture(tex_info.getTexture());
       // Fixed point: 1.2345 is stored as 12345. Scale, angle and parent values use the same factor
       // of 10000. Saving truncates toward zero, so digits past the fourth are lost.
-      this.Position.x = (float)data.readSigned4byte() / cPrecision;
-      this.Position.y = (float)data.readSigned4byte() / cPrecision;
+      this.Position.x = data.readSigned4byte() / cPrecision;
+      this.Position.y = data.readSigned4byte() / cPrecision;
       // Placeholder z; Start sets the real one from sCreateOrder.
       this.Position.z = sCreateOrder;
       setLayer(data.readSigned2byte());
-      this.DrawAngle = (float)data.readSigned4byte() / cPrecision;
-      this.DrawScale.x = (float)data.readSigned4byte() / cPrecision;
-      this.DrawScale.y = (float)data.readSigned4byte() / cPrecision;
+      this.DrawAngle = data.readSigned4byte() / cPrecision;
+      this.DrawScale.x = data.readSigned4byte() / cPrecision;
+      this.DrawScale.y = data.readSigned4byte() / cPrecision;
       // Two-byte fields use factor 1000, so 0.5 is stored as 500. Values must stay small enough to
       // fit the 2-byte field.
-      this.ScrollAmount = new Vector2((float)data.readSigned2byte() / cLowPrecision, (float)data.readSigned2byte() / cLowPrecision);
+      this.ScrollAmount = new Vector2(data.readSigned2byte() / cLowPrecision, data.readSigned2byte() / cLowPrecision);
       // Parent block is there only when the flag byte is 1. Only the index is read here; the
       // reference is set up in loadPostProcess once all tiles exist.
       if(1 == data.readUnSigned1byte()) {
         mParentIndex = data.readUnSigned2byte();
-        mParentDis = (float)data.readSigned4byte() / cPrecision;
-        mParentDir = (float)data.readSigned4byte() / cPrecision;
-        mParentAngle = (float)data.readSigned4byte() / cPrecision;
+        mParentDis = data.readSigned4byte() / cPrecision;
+        mParentDir = data.readSigned4byte() / cPrecision;
+        mParentAngle = data.readSigned4byte() / cPrecision;
       }
       this.IsApplyLocalWind = (1 == data.readUnSigned1byte());
       this.IsApplyGlobalWind = (1 == data.readUnSigned1byte());
@@ -338,25 +338,25 @@ namespace MelbeFen.Map {
         WindPower wind_info = this.WindInfo[(int)cid];
         // The four detail fields after each rate are written only under the same condition
         // saveData uses. Otherwise they keep their defaults, such as Restore 0.1 and Friction 0.9.
-        wind_info.OffsetRate = (float)data.readSigned2byte() / cLowPrecision;
+        wind_info.OffsetRate = data.readSigned2byte() / cLowPrecision;
         if(0.0f < wind_info.OffsetRate) {
-          wind_info.OffsetRestore = (float)data.readSigned2byte() / cLowPrecision;
-          wind_info.OffsetFriction = (float)data.readSigned2byte() / cLowPrecision;
-          wind_info.OffsetRandom = (float)data.readSigned2byte() / cLowPrecision;
-          wind_info.OffsetAnimSpeed = (float)data.readSigned2byte() / cLowPrecision;
+          wind_info.OffsetRestore = data.readSigned2byte() / cLowPrecision;
+          wind_info.OffsetFriction = data.readSigned2byte() / cLowPrecision;
+          wind_info.OffsetRandom = data.readSigned2byte() / cLowPrecision;
+          wind_info.OffsetAnimSpeed = data.readSigned2byte() / cLowPrecision;
         }
-        wind_info.RotateRate = (float)data.readSigned2byte() / cLowPrecision;
+        wind_info.RotateRate = data.readSigned2byte() / cLowPrecision;
         if(0.0f < wind_info.RotateRate) {
-          wind_info.RotateRestore = (float)data.readSigned2byte() / cLowPrecision;
-          wind_info.RotateFriction = (float)data.readSigned2byte() / cLowPrecision;
-          wind_info.RotateRandom = (float)data.readSigned2byte() / cLowPrecision;
-          wind_info.RotateAnimSpeed = (float)data.readSigned2byte() / cLowPrecision;
+          wind_info.RotateRestore = data.readSigned2byte() / cLowPrecision;
+          wind_info.RotateFriction = data.readSigned2byte() / cLowPrecision;
+          wind_info.RotateRandom = data.readSigned2byte() / cLowPrecision;
+          wind_info.RotateAnimSpeed = data.readSigned2byte() / cLowPrecision;
         }
       }
 
-      this.mTileSpeed.x = (float)data.readSigned2byte() / cLowPrecision;
-      this.mTileSpeed.y = (float)data.readSigned2byte() / cLowPrecision;
-      this.mElastic = (float)data.readSigned2byte() / cLowPrecision;
+      this.mTileSpeed.x = data.readSigned2byte() / cLowPrecision;
+      this.mTileSpeed.y = data.readSigned2byte() / cLowPrecision;
+      this.mElastic = data.readSigned2byte() / cLowPrecision;
       // The byte is cast straight to DrawMode and is not range-checked.
       this.mDrawMode = (DrawMode)data.readUnSigned1byte();
     }
@@ -553,8 +553,6 @@ namespace MelbeFen.Map {
       Vector2 RT = getTR();
       Vector2 LB = getBL();
       Vector2 RB = getBR();
-      float img_w = getTexture().getImage(0.0f).width;
-      float img_h = getTexture().getImage(0.0f).height;
       float dot_LT = Math.dotProduct(pos - new Vector3(LT.x, LT.y), LT - LB);
       float dot_RT = Math.dotProduct(pos - new Vector3(RT.x, RT.y), RT - LT);
       float dot_LB = Math.dotProduct(pos - new Vector3(LB.x, LB.y), LB - RB);
@@ -582,8 +580,6 @@ namespace MelbeFen.Map {
       Vector2 px_size = getTexture().getImage(0.0f).texelSize;
       float x = -getTexture().getPivot().x * px_size.x - getTexture().Center.x;
       float y = -getTexture().getPivot().y * px_size.y - getTexture().Center.y;
-      int w = getTexture().getImage(0.0f).width;
-      int h = getTexture().getImage(0.0f).height;
       float px = Position.x + (Math.lengthdir_x(x * DrawScale.x, DrawAngle) + Math.lengthdir_x(y * DrawScale.y, DrawAngle - 90.0f));
       float py = Position.y + (Math.lengthdir_y(x * DrawScale.x, DrawAngle) + Math.lengthdir_y(y * DrawScale.y, DrawAngle - 90.0f));
 
@@ -598,7 +594,6 @@ namespace MelbeFen.Map {
       float x = -getTexture().getPivot().x * px_size.x - getTexture().Center.x;
       float y = -getTexture().getPivot().y * px_size.y - getTexture().Center.y;
       float w = getTexture().getImage(0.0f).width + x;
-      int h = getTexture().getImage(0.0f).height;
       float px = Position.x + (Math.lengthdir_x(w * DrawScale.x, DrawAngle) + Math.lengthdir_x(y * DrawScale.y, DrawAngle - 90.0f));
       float py = Position.y + (Math.lengthdir_y(w * DrawScale.x, DrawAngle) + Math.lengthdir_y(y * DrawScale.y, DrawAngle - 90.0f));
 
@@ -613,7 +608,6 @@ namespace MelbeFen.Map {
       Vector2 px_size = getTexture().getImage(0.0f).texelSize;
       float x = -getTexture().getPivot().x * px_size.x - getTexture().Center.x;
       float y = -getTexture().getPivot().y * px_size.y - getTexture().Center.y;
-      int w = getTexture().getImage(0.0f).width;
       float h = getTexture().getImage(0.0f).height + y;
       float px = Position.x + (Math.lengthdir_x(x * DrawScale.x, DrawAngle) + Math.lengthdir_x(h * DrawScale.y, DrawAngle - 90.0f));
       float py = Position.y + (Math.lengthdir_y(x * DrawScale.x, DrawAngle) + Math.lengthdir_y(h * DrawScale.y, DrawAngle - 90.0f));
@@ -675,7 +669,7 @@ namespace MelbeFen.Map {
           // Layer goes through the same order mapping as setLayer, so reading it back gives the
           // layer, not the raw DrawOrder.
           if(set_val != null) this.setLayer(set_val.IntValue);
-          return new Util.ParamObj((int)this.getLayer());
+          return new Util.ParamObj(this.getLayer());
         case "DrawAngle":
           if(set_val != null) this.DrawAngle = set_val.FloatValue;
           return new Util.ParamObj(this.DrawAngle);

@@ -49,8 +49,7 @@ namespace MelbeFen.Primitive
         {
             Color color = mColor[primitive_idx];
             GameObject obj = mPrimitive[primitive_idx];
-            Vector3 size = mSize[primitive_idx];
-            obj.transform.localScale = size;
+            obj.transform.localScale = mSize[primitive_idx];
             obj.GetComponent<Renderer>().material.color = color;
             obj.transform.position = mVertex[vertex_idx];
         }

@@ -50,8 +50,7 @@ namespace MelbeFen.Primitive
             TextMesh text_mesh = obj.AddComponent<TextMesh>();
             text_mesh.font = Resources.GetBuiltinResource<Font>("Arial.ttf");
 
-            MeshRenderer obj_renderer = obj.GetComponent<MeshRenderer>();
-            obj_renderer.material = text_mesh.font.material;
+            obj.GetComponent<MeshRenderer>().material = text_mesh.font.material;
 
             mPrimitive.Add(obj);
         }

@@ -424,8 +424,7 @@ namespace MelbeFen.Map.Tool
 	        		if(isSelected_() && mSelectedItem.Count == 1)
 	        		{
 	        			MapObjectItem<Type> item = mSelectedItem[0];
-	        			Vector3 cog = item.getPivot();
-						Vector3 delta = Mouse.Position - cog;
+						Vector3 delta = Mouse.Position - item.getPivot();
 	        			if(delta.magnitude < 20 * CameraSetting.Zoom)
 	        			{
 	        				mCtrlMode = CtrlMode.cRotate;
@@ -434,8 +433,7 @@ namespace MelbeFen.Map.Tool
 	        				RotateStartAngle = item.getAngle();
 	        			}
 
-	        			Vector3 br = item.getBR();
-        				delta = Mouse.Position - br;
+        				delta = Mouse.Position - item.getBR();
 	        			if(delta.magnitude < 5 * CameraSetting.Zoom)
 	        			{
 	        				mCtrlMode = CtrlMode.cScale;
