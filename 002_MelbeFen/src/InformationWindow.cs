@@ -27,10 +27,9 @@ namespace MelbeFen
                 {
                     this.initialize();
                     mWindowRect.width = 400;
-                    // One WindInput per wind slot. The count must match mWind's length and the
-                    // 0..3 loop in editTile_, and the slot index becomes the suffix of the
+                    // One WindInput per wind slot. The slot index becomes the suffix of the
                     // parameter keys, e.g. "OffsetRate_2".
-                    for (int i = 0; i < 4; ++i)
+                    for (int i = 0; i < mWind.Length; ++i)
                     {
                         mWind[i] = new WindInput();
                     }
@@ -341,7 +340,7 @@ namespace MelbeFen
                             // shifted 180 right), slots 2 and 3 the bottom row. rect_pos_y_next_2
                             // tracks the lowest point reached by the top row, so the bottom row
                             // starts below whichever top slot grew taller.
-                            for (int i = 0; i < 4; ++i)
+                            for (int i = 0; i < mWind.Length; ++i)
                             {
                                 UnityEngine.Vector2 wind_pos = item_pos;
                                 {

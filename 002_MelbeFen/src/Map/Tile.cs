@@ -482,17 +482,17 @@ namespace MelbeFen.Map {
           pos = getTL(); wind_vec = MapMgr.instance.WindMgr.getWindVector(pos);
           // Each corner feeds the spring with its own wind sample and its arm from the tile
           // position.
-          WindInfo[0].add(new Vector2(wind_vec.x * px_x, wind_vec.y * px_y), pos - base_pos);
+          WindInfo[(int)CornerId.cTL].add(new Vector2(wind_vec.x * px_x, wind_vec.y * px_y), pos - base_pos);
           pos = getTR(); wind_vec = MapMgr.instance.WindMgr.getWindVector(pos);
-          WindInfo[1].add(new Vector2(wind_vec.x * px_x, wind_vec.y * px_y), pos - base_pos);
+          WindInfo[(int)CornerId.cTR].add(new Vector2(wind_vec.x * px_x, wind_vec.y * px_y), pos - base_pos);
           pos = getBL(); wind_vec = MapMgr.instance.WindMgr.getWindVector(pos);
-          WindInfo[2].add(new Vector2(wind_vec.x * px_x, wind_vec.y * px_y), pos - base_pos);
+          WindInfo[(int)CornerId.cBL].add(new Vector2(wind_vec.x * px_x, wind_vec.y * px_y), pos - base_pos);
           pos = getBR(); wind_vec = MapMgr.instance.WindMgr.getWindVector(pos);
-          WindInfo[3].add(new Vector2(wind_vec.x * px_x, wind_vec.y * px_y), pos - base_pos);
+          WindInfo[(int)CornerId.cBR].add(new Vector2(wind_vec.x * px_x, wind_vec.y * px_y), pos - base_pos);
         }
         // The springs keep settling even when local wind is off, so the sway dies out instead of
         // stopping short.
-        for(int wi = 0; wi < 4; wi++) {
+        for(int wi = 0; wi < (int)CornerId.cNum; wi++) {
           WindInfo[wi].updateOffset();
           WindInfo[wi].updateRotate();
         }
