@@ -123,7 +123,7 @@ public class StageTests
 	}
 
 	[Fact]
-	public void Tiles_LoadSaveRoundTrip_ParentsJoined_ChildFollows_ScrollAmount_D4()
+	public void Tiles_LoadSaveRoundTrip_ParentsJoined_ChildFollows_ScrollAmount_RotateDetailsWithoutOffset()
 	{
 		TestUtil.StartRoot();
 		TileMgr mgr = MapMgr.instance.TileMgr;
@@ -160,7 +160,7 @@ public class StageTests
 			File.Delete(list);
 		}
 
-		// D4: with OffsetRate 0 the rotate details still go through the file.
+		// With OffsetRate 0 the rotate details still go through the file.
 		foreach (Tile.WindPower w in tiles[1].WindInfo)
 		{
 			w.OffsetRate = 0;
