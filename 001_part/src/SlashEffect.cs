@@ -9,8 +9,8 @@ class SlashEffect : SpriteAnimObject {
 	/// 初回更新
 	/// </summary>
 	public override void Start() {
-		// Seven frames of 64x64 each; the object destroys itself when the animation finishes, so
-		// each slash needs no owner cleanup.
+		// Seven frames, each centred at (64, 64); the object destroys itself when the animation
+		// finishes, so each slash needs no owner cleanup.
 		base.Start();
 
 		loadImage("data/Effect/Slash.spr", 7, new Vector2(64, 64));

@@ -306,8 +306,8 @@ namespace MelbeFen
                     }
                 }
 
-                // Only a transition into the air, with IsPreAir also true, turns ground states
-                // into Jump.
+                // A ground state turns into Jump only when the point was in the air on this update
+                // and the one before.
                 if( IsAir )
                 {
                     switch( State )

@@ -91,8 +91,8 @@ namespace MelbeFen
                         }
                         else if (floor_list.Count > 0 && floor_list.Count == 1)
                         {
-                            // The box is not refreshed while mouse button 0 or 1 is dragging, so
-                            // it stops fighting a drag in the view. The value catches up once the
+                            // The box is not refreshed while mouse button 0 is dragging (moved more
+                            // than 1 from the press point), so it stops fighting a drag in the view. The value catches up once the
                             // drag ends.
                             if (Mouse.IsDrag(0, 1) == false)
                             {
@@ -133,9 +133,8 @@ namespace MelbeFen
                             if (Mouse.IsDrag(0, 1) == false)
                             {
                                 Floor i = floor_list[0];
-                                // The displayed tip uses the scaled vector, but the write above
-                                // passes an unscaled difference to setVector, so the two agree
-                                // only when the floor's scale leaves the vector as it is.
+                                // getScaledVector gives back the vector last passed to setVector,
+                                // so this shows the tip as written above.
                                 this.mFloorTipPosition.setValue(i.getPosition() + i.getScaledVector());
                             }
                         }
@@ -793,8 +792,8 @@ namespace MelbeFen
                     }
                     protected override Util.ParamObj getParam_(string key)
                     {
-                        // null is passed as the second argument of getParam on a miss, which the
-                        // base getters then dereference.
+                        // A null second argument makes getParam only read; an unknown key gives
+                        // an empty ParamObj.
                         return this.mItem.getParam(key, null);
                     }
                     protected override void setParam_(string key, Util.ParamObj param)

@@ -39,7 +39,7 @@ namespace MelbeFen.Doll
             public class PhysPoint
             {
                 /// <summary>
-                /// Starts with a downward-facing push of 100 on y; update adds a unit gravity
+                /// Starts with a push of 100 toward +y, against gravity; update adds a unit gravity
                 /// vector every call and never damps this speed.
                 /// </summary>
                 public Vector2 Speed = new Vector2(0.0f, 100.0f);

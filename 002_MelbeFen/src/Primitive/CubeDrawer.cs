@@ -31,9 +31,7 @@ namespace MelbeFen.Primitive
 
         protected override void createPrimitive_()
         {
-            GameObject obj;
-
-            obj = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            GameObject obj = GameObject.CreatePrimitive(PrimitiveType.Cube);
 
             obj.hideFlags = HideFlags.HideAndDontSave;
 

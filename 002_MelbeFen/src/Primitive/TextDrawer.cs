@@ -26,7 +26,7 @@ namespace MelbeFen.Primitive
         }
 
         /// <summary>
-        /// All four lists must grow together, because the same index reads them back.
+        /// All five lists must grow together, because the same index reads them back.
         /// </summary>
         public void addText(Vector3 p, int font_size, Vector2 scale, string text, Color color)
         {
@@ -39,12 +39,10 @@ namespace MelbeFen.Primitive
 
         protected override void createPrimitive_()
         {
-            GameObject obj;
+            GameObject obj = new GameObject("PrimitiveText");
 
-            obj = new GameObject("PrimitiveText");
-
-            // Kept out of the scene hierarchy and out of saves, so the pool must destroy these
-            // objects itself.
+            // Kept out of the scene hierarchy and out of saves, so a scene change never unloads
+            // them.
             obj.hideFlags = HideFlags.HideAndDontSave;
 
             TextMesh text_mesh = obj.AddComponent<TextMesh>();

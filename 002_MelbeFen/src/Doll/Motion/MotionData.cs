@@ -102,8 +102,8 @@ namespace MelbeFen.Doll.Motion
 
                 int size = data.getSize();
 
-                // getSize bounds the number of records, not bytes, so it serves only as an upper
-                // limit on the loop.
+                // getSize counts bytes, not records, so it serves only as an upper limit on the
+                // loop.
                 for (int i = 0; i < size; ++i)
                 {
                     BaseKind kind = (BaseKind)data.readUnSigned1byte();
