@@ -5,14 +5,14 @@ namespace UnityEngine
 	{
 		// The pixel rectangle (left, right, bottom, top) that maps onto the whole active target. The code
 		// draws only between PushMatrix and PopMatrix, after LoadPixelMatrix with y down (bottom > top).
-		internal static Rect sMatrix;
+		internal static Rect sPixelRect;
 
 		public static void PushMatrix() { }
 		public static void PopMatrix() { }
 
 		public static void LoadPixelMatrix(float left, float right, float bottom, float top)
 		{
-			sMatrix = Rect.MinMaxRect(left, bottom, right, top);
+			sPixelRect = Rect.MinMaxRect(left, bottom, right, top);
 		}
 	}
 
@@ -28,7 +28,7 @@ namespace UnityEngine
 		public static void DrawTexture(Rect screenRect, Texture texture, Material mat)
 		{
 			RenderTexture rt = RenderTexture.active;
-			Rect m = GL.sMatrix;
+			Rect m = GL.sPixelRect;
 			Color tint = mat != null ? mat.GetColor("_Color") : Color.white;
 			for (int py = 0; py < rt.height; py++)
 			{

@@ -654,10 +654,10 @@ namespace MelbeFen.Map.Tool
 	        	List<MapObjectItem<Type>> item_list = item.getLinkedItem();
 	        	if (item_list!=null)
 	        	{
-	        		foreach (MapObjectItem<Type> item2 in item_list)
+	        		foreach (MapObjectItem<Type> linked_item in item_list)
 	        		{
-						if (master_list.IndexOf(item2) < 0)
-							master_list.Add(item2);
+						if (master_list.IndexOf(linked_item) < 0)
+							master_list.Add(linked_item);
 					}
 	        	}
 	        }
